@@ -1,0 +1,7 @@
+using UnityEngine;
+using AlveMex.ChocolateFactory;
+
+public class ChocolateFactoryInterface : WebSlotInterface
+{
+
+}

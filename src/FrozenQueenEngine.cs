@@ -1,0 +1,7 @@
+using AlveMex.FrozenQueen;
+using UnityEngine;
+
+public class FrozenQueenEngine : SlotsEngine
+{
+    
+}

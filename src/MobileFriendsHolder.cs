@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class MobileFriendsHolder : MonoBehaviour 
+{
+	private void Start()
+	{
+	}
+
+
+	private void Update()
+	{
+	}
+}

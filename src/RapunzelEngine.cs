@@ -1,0 +1,8 @@
+using UnityEngine;
+using AlveMex;
+
+public class RapunzelEngine : SlotsEngine
+{
+    
+    
+}

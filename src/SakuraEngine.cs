@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.Rendering;
+using AlveMex;
+
+public class SakuraEngine : SlotsEngine
+{
+    
+}
