@@ -14,12 +14,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public delegate void ItemsInteractableHandler(bool isInteractable);
-
-public delegate void ResetBonusItemsHandler();
-
-public delegate void SetResultsHandler(int itemId);
-
 public class BonusBase : ReplaceableComponent<BonusBase>
 {
     public static event ItemsInteractableHandler ItemsInteractable;

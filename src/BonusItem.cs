@@ -9,10 +9,6 @@ using AlveMex.Models;
 using UnityEngine;
 using UnityEngine.UI;
 
-public delegate int GetItemIdHandler(BonusItem item);
-
-public delegate void ItemClickedeHandler(int itemId);
-
 public class BonusItem : ReplaceableComponent<BonusItem>
 {
     public static event GetItemIdHandler GetItemId;

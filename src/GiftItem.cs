@@ -1,5 +1,4 @@
 using System;
-using Platform;
 using UnityEngine;
 using UnityEngine.UI;
 

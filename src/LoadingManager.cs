@@ -36,7 +36,7 @@ public class LoadingManager : MonoBehaviour
 
         Instantiate(HeaderPrefab);
 
-        PopupsController.Instance.ShowStartPopups();
+        PopupsController.Instance.ShowStartPopups(false);
         HeaderController.SetLobbyView();
 
         PopupsController.Instance.SetPopupsActivity(false);

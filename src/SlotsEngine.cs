@@ -446,7 +446,7 @@ public class SlotsEngine : ReplaceableComponent<SlotsEngine>
     {
         CoinsSound.Play();
     }
-    protected void ShowPopups(GameObject popup, bool isActive)
+    protected void ShowPopups(GameObject popup, bool isActive = true)
     {
         _showingLocalPopup = isActive;
         popup.SetActive(isActive);
