@@ -123,6 +123,10 @@ internal static class MobileViews
         menu.FriendPrefab = Friend.GetComponent<FriendItem>();
         menu.DailyBonusCoinsAnim = V.Clips(V.Add<Animation>("DailyBonusCoinsAnim", root), "DailyBonusCoins");
         menu.InboxCount = V.Add<TextMeshProUGUI>("InboxCount", root);
+        HeaderAdds offers = V.Add<HeaderAdds>("OfferPanel", root);
+        offers.IsMobile = true;
+        menu.OfferPanel = (RectTransform)offers.transform;
+        menu.FriendsPanel = (RectTransform)V.Add<MobileFriendsHolder>("FriendsPanel", root).transform;
 
         menu.GiftsPanel = Gifts(root);
         V.Fill(root);

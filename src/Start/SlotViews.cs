@@ -184,6 +184,8 @@ internal static class SlotViews
         WoFCellType[] types = { WoFCellType._50, WoFCellType._75, WoFCellType._100, WoFCellType._150, WoFCellType._250, WoFCellType._1000 };
         for (int i = 0; i < 20; i++) wheel.Cells[i].Type = types[i % types.Length];
         wheel.TutorialPages = Blanks("TutorialPage", wheel, 2);
+        // Nothing in the code hides a tutorial page after the first: the editor wired its close button.
+        foreach (GameObject page in wheel.TutorialPages) V.Wire(V.Add<Button>("CloseBtn", page).onClick, page, "SetActive", false);
         V.Add<WoFCollision>("Pin", wheel).gameObject.AddComponent<BoxCollider2D>();
         V.Fill(wheel.gameObject);
         V.Clips(wheel.JackpotCoins.gameObject.AddComponent<Animation>(), "ShowWinLable", "HideWinLable");

@@ -6,7 +6,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 internal static class V
@@ -104,5 +103,10 @@ internal static class V
     public static void Wire(UnityEventBase onClick, Object target, string method)
     {
         onClick.AddPersistentListener(target, method);
+    }
+
+    public static void Wire(UnityEventBase onClick, Object target, string method, object argument)
+    {
+        onClick.AddPersistentListener(target, method, argument);
     }
 }

@@ -4,7 +4,6 @@
  * steps, links, store buttons, friends and gifts panels) and its header prefab (the lobby header
  * with settings, offers and tooltips, the game header with its timers).
  */
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -99,8 +98,6 @@ internal static class WebViews
         menu.IconsSize.IntColomnsCount = 4;
         menu.IconsHolder = (RectTransform)V.Add<GridLayoutGroup>("IconsHolder", menu.IconsScroll).transform;
         menu.IconsScroll.content = menu.IconsHolder;
-        menu.IconsPages = V.Add<ScrollRect>("IconsPages", root);
-        menu.IconsPages.gameObject.AddComponent<ToggleGroup>();
         menu.DailyBonusCoinsAnim = V.Clips(V.Add<Animation>("DailyBonusCoinsAnim", root), "DailyBonusCoins");
         menu.DailyBonusSteps = new GameObject[5];
         for (int i = 0; i < 5; i++) menu.DailyBonusSteps[i] = V.Go("DailyBonusStep_" + i, root);
@@ -119,6 +116,7 @@ internal static class WebViews
         menu.DownloadMobilesPopup = download.gameObject;
         V.Fill(root);
 
+        menu.IconsPages.gameObject.AddComponent<ToggleGroup>();
         V.Under(friends.Mask, friends.FriendsPanel);
         V.Under(friends.FriendsPanel, friends.FriendsScroll, friends.CloseBtn, friends.CloseBtnCross, friends.InviteFriendFacebook);
         V.Off(friends, download);

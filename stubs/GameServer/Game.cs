@@ -69,7 +69,9 @@ namespace GameServer
 
             string token = Str(d, "token");
             Player p;
-            if (token == null || !Sessions.TryGetValue(token, out p)) return Status(101);
+            if (token == null || !Sessions.TryGetValue(token, out p))
+                // a device may register its push id before it has signed in
+                return action == "users.push-notification" ? Ok() : Status(101);
             Refresh(p);
             switch (action)
             {
@@ -221,7 +223,7 @@ namespace GameServer
             return Ok("token", token, "balance", p.Balance, "level", p.Level,
                 "current_level_start_exp", LevelStart(p.Level), "experience", p.Experience,
                 "next_level_exp", LevelStart(p.Level + 1), "level_up_bonus", LevelUpBonus * (p.Level + 1),
-                "coupon_coins", coupon, "start_coins", StartCoins, "welcome_back_bonus", WelcomeBackCoins,
+                "coupon_coins", coupon, "start_coins", isNew ? StartCoins : 0, "welcome_back_bonus", popups.Contains(22) ? WelcomeBackCoins : 0,
                 "nomoremoney", NoMoreMoneyCoins, "wof_count", p.WheelCount, "time_to_wof", TimeToWheel(p),
                 "ban", p.Banned ? 1 : 0, "send_analitics_actions", AnalyticActions,
                 "slots_order", SlotConfig.Order, "jackpot_games", JackpotGames, "opened_slots", OpenedSlots(p),

@@ -41,27 +41,26 @@ namespace DG.Tweening
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
         {
-            return DOTween.To(target, duration, () =>
-            {
-                float start = target.localPosition.x;
-                return k =>
-                {
-                    Vector3 p = target.localPosition;
-                    p.x = Lerp(start, endValue, k, snapping);
-                    target.localPosition = p;
-                };
-            });
+            return LocalAxis(target, 0, endValue, duration, snapping);
         }
 
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
         {
+            return LocalAxis(target, 1, endValue, duration, snapping);
+        }
+
+        // One axis of localPosition; the other axes keep whatever they are at each step.
+        private static Tweener LocalAxis(Transform target, int axis, float endValue, float duration, bool snapping)
+        {
             return DOTween.To(target, duration, () =>
             {
-                float start = target.localPosition.y;
+                Vector3 p0 = target.localPosition;
+                float start = axis == 0 ? p0.x : p0.y;
                 return k =>
                 {
                     Vector3 p = target.localPosition;
-                    p.y = Lerp(start, endValue, k, snapping);
+                    if (axis == 0) p.x = Lerp(start, endValue, k, snapping);
+                    else p.y = Lerp(start, endValue, k, snapping);
                     target.localPosition = p;
                 };
             });

@@ -98,6 +98,10 @@ namespace Facebook.Unity
             {
                 return FacebookResult.Success(new Dictionary<string, object> { { "id", NewId(_user.Id + "_") } });
             }
+            if (node == null && path.Length == 1)
+            {
+                return FacebookResult.Failure("(#803) Some of the aliases you requested do not exist: " + path[0], 803);
+            }
             return FacebookResult.Failure("Unsupported " + method + " request: " + query, 100);
         }
 

@@ -1,0 +1,114 @@
+/*
+ * The touch screen and the renderer of the Player: finds active objects by name or path (A/B),
+ * clicks, types, hovers and leaves them, delivers an opened notification, and prints the screen
+ * (each active object's path and text). Tests drive the program through the same lines.
+ */
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using Firebase.Messaging;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Touch
+{
+    // Runs one typed line; returns the seconds to wait (wait), -1 for quit, else 0.
+    public static float Run(string line, Action<string> print)
+    {
+        string[] parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0) return 0;
+        string arg = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (parts[0])
+        {
+            case "click": Click(arg); break;
+            case "type":
+                string[] nameText = arg.Split(' ', 2);
+                Type(nameText[0], nameText.Length > 1 ? nameText[1] : "");
+                break;
+            case "hover": Send(arg, ExecuteEvents.pointerEnterHandler); break;
+            case "leave": Send(arg, ExecuteEvents.pointerExitHandler); break;
+            case "wait": return float.Parse(arg, CultureInfo.InvariantCulture);
+            case "push":
+                Dictionary<string, string> data = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+                    .Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
+                FirebaseMessaging.Deliver(data);
+                break;
+            case "screen": print(Screen()); break;
+            case "quit": return -1;
+            default: print("? click NAME | type NAME TEXT | hover NAME | leave NAME | wait SECONDS | push KEY=VALUE … | screen | quit"); break;
+        }
+        return 0;
+    }
+
+    // The active object so named (or so ending in path A/B) that holds a control, else any such object.
+    public static GameObject Find(string name)
+    {
+        GameObject[] found = Active().Where(t => Path(t) == name || Path(t).EndsWith("/" + name)).Select(t => t.gameObject).ToArray();
+        return found.FirstOrDefault(IsControl) ?? found.FirstOrDefault();
+    }
+
+    public static void Click(string name)
+    {
+        Send(name, ExecuteEvents.pointerDownHandler);
+        Send(name, ExecuteEvents.pointerClickHandler);
+    }
+
+    public static void Type(string name, string text)
+    {
+        GameObject go = Require(name);
+        go.GetComponents<InputField>()[0].text = text;
+    }
+
+    public static string Screen()
+    {
+        StringBuilder screen = new StringBuilder();
+        foreach (Transform t in Active().OrderBy(Path, StringComparer.Ordinal))
+        {
+            string text = Text(t.gameObject);
+            screen.AppendLine(text == null ? Path(t) : Path(t) + ": " + text.Replace("\n", "\\n"));
+        }
+        return screen.ToString();
+    }
+
+    public static string Text(GameObject go)
+    {
+        // GetComponents adds nothing, where GetComponent would add a blank engine component.
+        InputField input = go.GetComponents<InputField>().FirstOrDefault();
+        if (input != null) return input.text;
+        Text text = go.GetComponents<Text>().FirstOrDefault();
+        if (text != null) return text.text;
+        TMP_Text tmp = go.GetComponents<TMP_Text>().FirstOrDefault();
+        return tmp != null ? tmp.text : null;
+    }
+
+    public static string Path(Transform t)
+    {
+        return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+    }
+
+    private static IEnumerable<Transform> Active()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.gameObject.activeInHierarchy);
+    }
+
+    private static bool IsControl(GameObject go)
+    {
+        return go.GetComponents<MonoBehaviour>().Any(c => c is IEventSystemHandler);
+    }
+
+    private static GameObject Require(string name)
+    {
+        GameObject go = Find(name);
+        if (go == null) throw new ArgumentException("no active object named " + name);
+        return go;
+    }
+
+    private static void Send<T>(string name, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
+    {
+        ExecuteEvents.Execute(Require(name), new PointerEventData(EventSystem.current), handler);
+    }
+}
