@@ -1,0 +1,69 @@
+/*
+ * Runs the program as the Player does, for the tests: the server stand-in in-process on a free
+ * port (SLOTS_SERVER points at it), the engine stand-in reset, the project's scenes registered and
+ * a start scene loaded; frames run until what a test waits for shows.
+ */
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class Game : IDisposable
+{
+    public readonly GameServer.Server Server = new GameServer.Server("http://127.0.0.1:0", 1);
+
+    public Game(string scene = Scenes.MobileStart)
+    {
+        Server.Start();
+        Environment.SetEnvironmentVariable("SLOTS_SERVER", Server.Address);
+        EngineHost.Reset();
+        Scenes.Register();
+        SceneManager.LoadScene(scene);
+    }
+
+    // Runs frames (the server answering meanwhile) until shown is true; fails after 20 s of real time.
+    public void Until(Func<bool> shown)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!shown())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out");
+            EngineHost.RunFrame();
+            Thread.Sleep(1);
+        }
+    }
+
+    public void Wait(float seconds)
+    {
+        float end = Time.time + seconds;
+        Until(() => Time.time >= end);
+    }
+
+    public static string Text(string name)
+    {
+        GameObject go = Touch.Find(name);
+        Assert.True(go != null, "no active " + name);
+        return Touch.Text(go);
+    }
+
+    public static int Count(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.activeInHierarchy && t.name == name);
+    }
+
+    public int Received(string action)
+    {
+        return Server.RequestsOf(action).Length;
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        Server.Stop();
+    }
+}
