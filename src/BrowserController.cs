@@ -10,5 +10,6 @@ public static class BrowserController
     static void OpenWindow(string url)
     {
         DebugLogs.DebuggerLineAdd("Open URL " + url, true, true, false);
+        Application.OpenURL(url);
     }
 }

@@ -38,7 +38,7 @@ public class SlotElements
     /// </summary>
     public List<int[]> winLines = new List<int[]>();
     /// <summary>
-    /// For each win line, the number of its winning symbols counted from the first reel.
+    /// For each win line, a flag per reel: 1 where the line's symbol counts in the win, else 0.
     /// </summary>
     public int[][] WinElementsCountInLine = new int[0][];
     /// <summary>

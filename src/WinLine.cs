@@ -108,10 +108,12 @@ public class WinLine : MonoBehaviour
     {
         SlotElements results = SlotElements.Instance;
         int[] rows = results.winLines[index];
-        int winCount = Mathf.Min(results.WinElementsCountInLine[index][0], rows.Length);
+        int[] counted = results.WinElementsCountInLine[index];
 
-        for (int reel = 0; reel < winCount; reel++)
+        for (int reel = 0; reel < rows.Length && reel < counted.Length; reel++)
         {
+            if (counted[reel] == 0)
+                continue;
             if (isShow)
                 _tiles[rows[reel], reel].PlayAnimation(true, false);
             else

@@ -23,6 +23,9 @@ internal static class MobileViews
             V.Under(icon.JackpotPanel, icon.JackpotCounter);
             V.Under(icon.LockPanel, icon.LockText);
             V.Off(icon.IconType, icon.JackpotPanel);
+            icon.NewGameImg = Resources.Load<Sprite>("Icons/NewGame");
+            icon.FeaturesGameImg = Resources.Load<Sprite>("Icons/FeaturesGame");
+            icon.BonusGameImg = Resources.Load<Sprite>("Icons/BonusGame");
         });
         Friend = V.Prefab<FriendItem>("FriendItem", item =>
         {

@@ -193,7 +193,8 @@ internal static class SlotViews
         V.Under(wheel.LosePopup, wheel.TryAgainBtn, wheel.LobbyBtn);
         V.Under(wheel.CollectPopup, wheel.CollectAndExitBtn, wheel.WonCoins, wheel.ShareToggle);
         V.Under(wheel.JackpotPopup, wheel.JackpotCoins, wheel.JackpotCollect, wheel.JackpotToggle);
-        V.Off(wheel.StartPopup, wheel.LosePopup, wheel.CollectPopup, wheel.JackpotPopup);
+        V.Off(wheel.StartPopup, wheel.LosePopup, wheel.CollectPopup, wheel.JackpotPopup, wheel.OkBtn);
+        wheel.CollectBtn.interactable = false;
     }
 
     // count inactive blank objects (wilds, bullets, lines, pages).

@@ -111,7 +111,9 @@ internal static class WebViews
         WebFriendsHolder friends = V.Add<WebFriendsHolder>("FriendsPanel", root);
         friends.FriendPrefab = MobileViews.Friend.GetComponent<FriendItem>();
         menu.FriendsPanel = friends.gameObject;
-        DownloadMobileVersions download = V.Add<DownloadMobileVersions>("DownloadMobilesPopup", root);
+        // The popup PopupsController copies into its holder: active, kept under a hidden parent.
+        GameObject localPopups = V.Go("LocalPopups", root);
+        DownloadMobileVersions download = V.Add<DownloadMobileVersions>("DownloadMobilesPopup", localPopups);
         download.gameObject.AddComponent<PopupClose>();
         menu.DownloadMobilesPopup = download.gameObject;
         V.Fill(root);
@@ -119,6 +121,6 @@ internal static class WebViews
         menu.IconsPages.gameObject.AddComponent<ToggleGroup>();
         V.Under(friends.Mask, friends.FriendsPanel);
         V.Under(friends.FriendsPanel, friends.FriendsScroll, friends.CloseBtn, friends.CloseBtnCross, friends.InviteFriendFacebook);
-        V.Off(friends, download);
+        V.Off(friends, localPopups);
     }
 }

@@ -37,7 +37,8 @@ namespace GameServer
         private static readonly Dictionary<int, int> BetLevels = new Dictionary<int, int> { { 50, 3 }, { 100, 5 }, { 200, 8 }, { 500, 12 } };
         private static readonly int[] JackpotGames = { 9, 10, 12, 15 };
         private static readonly int[] WheelTypes = { 50, 75, 100, 150, 250, 1000 };
-        private static readonly int[] AnalyticActions = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 20, 21, 22, 23, 24, 25, 26, 100, 200 };
+        /// <summary>The analytics actions the join lists (the client sends only these); tests may change it.</summary>
+        public int[] AnalyticActions { get; set; } = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 20, 21, 22, 23, 24, 25, 26, 100, 200 };
         /// <summary>Header offers and how long each runs before it starts again (UpdateTimers).</summary>
         private static readonly Dictionary<int, TimeSpan> Offers = new Dictionary<int, TimeSpan>
         {
@@ -183,7 +184,11 @@ namespace GameServer
             if (!Players.TryGetValue(userId, out p))
             {
                 if (facebook && !string.IsNullOrEmpty(lastId) && Players.TryGetValue(lastId, out p))
+                {
+                    // The Facebook id becomes the player's id: friends' gifts go to it, his gifts come from it.
                     Players[userId] = p;
+                    p.UserId = userId;
+                }
                 else
                 {
                     p = new Player { UserId = userId, Balance = StartCoins, Created = Now, LastSeen = Now, Name = "Guest" };
@@ -406,18 +411,25 @@ namespace GameServer
                     DateTime sent;
                     if (!p.GiftSentAt.TryGetValue(friend, out sent) || sent + GiftInterval <= Now)
                     {
-                        var inbox = InboxOf(friend);
-                        inbox.Add(new Gift { GiftId = "gift-" + (++_ids), SenderId = p.UserId, Type = type });
+                        GiveGift(friend, p.UserId, type);
                         p.GiftSentAt[friend] = Now;
-                        Player to;
-                        if (Players.TryGetValue(friend, out to))
-                            foreach (var s in SocketsOf(to))
-                                Send(s, new Dictionary<string, object> { { "event", 4 }, { "facebook_gifts_count", inbox.Count } });
                     }
                     times[friend] = Seconds(p.GiftSentAt[friend] + GiftInterval);
                 }
             }
             return Ok("time_to_gift", times);
+        }
+
+        /// <summary>A gift of type (1 coins, 2 spins) from sender into the inbox of user id to, told to his sockets
+        /// (tests call it with the state locked, through WithState, as a friend's send would).</summary>
+        public void GiveGift(string to, string sender, int type)
+        {
+            var inbox = InboxOf(to);
+            inbox.Add(new Gift { GiftId = "gift-" + (++_ids), SenderId = sender, Type = type });
+            Player player;
+            if (Players.TryGetValue(to, out player))
+                foreach (var s in SocketsOf(player))
+                    Send(s, new Dictionary<string, object> { { "event", 4 }, { "facebook_gifts_count", inbox.Count } });
         }
 
         private Dictionary<string, object> FriendsData(Player p)
@@ -617,6 +629,8 @@ namespace GameServer
                 { "event", 2 }, { "jackpot", amount }, { "name", p.Name }, { "gameId", gameId }, { "session_id", token },
             };
             foreach (var s in _sockets.ToList()) Send(s, message);
+            // The winner's jackpot restarts at once, told right after the winner (a wheel still turning counts up).
+            foreach (var s in _sockets.ToList()) Send(s, JackpotsMessage());
             _jackpotsChanged = true;
         }
 
@@ -730,6 +744,8 @@ namespace GameServer
             if (Has(d, "info") && d["info"].IsObject)
                 foreach (var k in d["info"].Keys) if (d["info"][k] != null) values.Add(d["info"][k].ToString());
             var order = mine.LastOrDefault(o => values.Contains(o.RequestId.ToString())) ?? mine.LastOrDefault();
+            // A payment dialog's error answer (cancelled or failed order) pays for nothing.
+            if (Has(d, "info") && d["info"].IsObject && d["info"].Keys.Contains("error_code")) order = null;
             bool vip = false;
             if (order != null)
             {

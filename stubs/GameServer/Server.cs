@@ -41,6 +41,7 @@ namespace GameServer
         private WebApplication _app;
         private Timer _timer;
         private readonly List<SocketClient> _sockets = new List<SocketClient>();
+        private string _jackpotsSent;
         private readonly List<ReceivedRequest> _requests = new List<ReceivedRequest>();
         private readonly List<string> _downloads = new List<string>();
         private readonly List<string> _socketMessages = new List<string>();
@@ -145,6 +146,20 @@ namespace GameServer
         public void ForceStatus(int status, string action = null)
         {
             lock (_sync) _forcedStatus.Enqueue(new KeyValuePair<string, int>(action, status));
+        }
+
+        /// <summary>The next reply to this action carries a wrong fingerprint (a tampered reply).</summary>
+        public string BadFingerPrint { get; set; }
+
+        /// <summary>Drops every WebSocket connection, as a network error would (clients reconnect).</summary>
+        public void CloseSockets()
+        {
+            SocketClient[] sockets;
+            lock (_sync) sockets = _sockets.ToArray();
+            foreach (var s in sockets)
+            {
+                try { s.Socket.Abort(); } catch (Exception) { }
+            }
         }
 
         /// <summary>A join whose build_version is below this is answered 102 (update application).</summary>
@@ -259,10 +274,19 @@ namespace GameServer
                 }
             }
             string replyJson = JsonMapper.ToJson(reply);
+            string replyPrint = Hash(replyJson);
+            lock (_sync)
+            {
+                if (BadFingerPrint != null && json.Contains("\"" + BadFingerPrint + "\""))
+                {
+                    replyPrint = Hash(replyJson + " ");
+                    BadFingerPrint = null;
+                }
+            }
             return JsonMapper.ToJson(new Dictionary<string, object>
             {
                 { "data", Convert.ToBase64String(Encrypt(aesKey, replyJson)) },
-                { "finger_print", Hash(replyJson) },
+                { "finger_print", replyPrint },
             });
         }
 
@@ -366,16 +390,19 @@ namespace GameServer
             return _sockets.Where(s => s.Player == p).ToList();
         }
 
-        /// <summary>One second of the socket's clock: popup timers to each player, jackpots when changed.</summary>
+        /// <summary>One second of the socket's clock: popup timers to each player, jackpots when changed
+        /// (by a spin, a win, or a test changing Jackpots).</summary>
         public void Tick()
         {
             lock (_sync)
             {
                 foreach (var s in _sockets.Where(s => s.Player != null).ToList())
                     SendTimers(s);
-                if (_jackpotsChanged)
+                string jackpots = JsonMapper.ToJson(JackpotsMessage());
+                if (_jackpotsChanged || jackpots != _jackpotsSent)
                 {
                     _jackpotsChanged = false;
+                    _jackpotsSent = jackpots;
                     foreach (var s in _sockets.ToList()) Send(s, JackpotsMessage());
                 }
             }

@@ -1,0 +1,306 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class SlotFeatureTests
+{
+    // A returning device player of level 20 (every slot of that level open), in the lobby;
+    // then the lobby icon of the game clicked, as the Player would, until its reels wait for a spin.
+    private static Game Open(GameName name, Action<GameServer.Player> setup = null)
+    {
+        Game game = new Game();
+        GameServer.Player me = new GameServer.Player
+        {
+            UserId = SystemInfo.deviceUniqueIdentifier, Name = "Guest", Balance = 1000000, Level = 20,
+            Experience = GameServer.Server.LevelStart(20), Created = game.Server.Now, LastSeen = game.Server.Now,
+        };
+        if (setup != null) setup(me);
+        game.Server.WithState(s => s.Players[me.UserId] = me);
+        game.Until(() => Touch.Find("FBConnectPanel") != null);
+        Touch.Click("HideFBPanelBtn");
+        game.Until(() => Touch.Find("MobileHeaderCanvas(Clone)/Balance") != null && Game.Text("MobileHeaderCanvas(Clone)/Balance") == "1 000 000");
+        FieldInfo game_ = typeof(Icon).GetField("_iconGameName", BindingFlags.NonPublic | BindingFlags.Instance);
+        MobileIcon icon = UnityEngine.Object.FindObjectsOfType<MobileIcon>().First(i => (GameName)game_.GetValue(i) == name);
+        ExecuteEvents.Execute(icon.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        game.Until(() => SlotsEngine.Instance != null && Game.Count("Tile_05") == 5 && Touch.Find("SpinBtn") != null);
+        game.Wait(1);
+        return game;
+    }
+
+    // Stops that show symbol in the top row of the reels given.
+    private static void Land(Game game, GameName name, int symbol, params int[] reels)
+    {
+        GameServer.SlotConfig slot = GameServer.SlotConfig.All[(int)name];
+        // Among the stops that show symbol on top where asked, the one with the fewest other special symbols.
+        Func<int[], int, int, int> specials = (strip, c, k) => Enumerable.Range(0, 3).Count(r =>
+            !(r == 0 && reels.Contains(c)) && strip[((k - r) % strip.Length + strip.Length) % strip.Length] >= 11);
+        int[] stops = slot.Strips.Select((strip, c) => Enumerable.Range(0, strip.Length)
+            .Where(k => !reels.Contains(c) || strip[k] == symbol).OrderBy(k => specials(strip, c, k)).First()).ToArray();
+        game.Server.SetNextStops(stops);
+    }
+
+    private static GameServer.Player Me(Game game)
+    {
+        return game.Server.WithState(s => s.Players[SystemInfo.deviceUniqueIdentifier]);
+    }
+
+    private static string Balance(Game game)
+    {
+        return UtilsHelper.NumberWithSpaces(Me(game).Balance);
+    }
+
+    private static bool Interactable(string name)
+    {
+        return Touch.Find(name).GetComponent<UnityEngine.UI.Selectable>().interactable;
+    }
+
+    [Fact]
+    public void MobileAutoSpinRunsUntilTurnedOff()
+    {
+        using (Game game = Open(GameName.Pirates))
+        {
+            Touch.Click("AutoSpinTgl");
+            game.Until(() => game.Received("users.sign_in_game") >= 3);
+            Assert.False(Interactable("SpinBtn"));
+            Touch.Click("AutoSpinTgl");
+            game.Until(() => Interactable("SpinBtn"));
+            int spins = game.Received("users.sign_in_game");
+            game.Wait(10);
+            Assert.Equal(spins, game.Received("users.sign_in_game"));
+            Assert.Equal(Balance(game), Game.Text("MobileHeaderCanvas(Clone)/Balance"));
+        }
+    }
+
+    private static string AutoText()
+    {
+        return Touch.Find("AutoSpinBtn").GetComponentInChildren<UnityEngine.UI.Text>().text;
+    }
+
+    [Fact]
+    public void WebAutoSpinCountPanel()
+    {
+        using (Game game = new Game(Scenes.WebStart))
+        {
+            game.Until(() => Touch.Find("RegistrationBonus(Clone)/Coins") != null && Game.Text("RegistrationBonus(Clone)/Coins") != "");
+            Touch.Click("RegistrationBonus(Clone)/CollectBtn");
+            game.Until(() => Game.Text("LobbyHeader/Balance") == "50 000");
+            FieldInfo name = typeof(Icon).GetField("_iconGameName", BindingFlags.NonPublic | BindingFlags.Instance);
+            WebIcon icon = UnityEngine.Object.FindObjectsOfType<WebIcon>().First(i => (GameName)name.GetValue(i) == GameName.Pirates);
+            ExecuteEvents.Execute(icon.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            game.Until(() => SlotsEngine.Instance != null && Game.Count("Tile_05") == 5 && Touch.Find("ShowAutoSpinsBtn") != null);
+            game.Wait(1);
+
+            Touch.Click("ShowAutoSpinsBtn");
+            Assert.Equal("100", Game.Text("AutoSpinsCount"));
+            for (int i = 0; i < 100; i++) Touch.Click("AddAutoSpinsBtn");
+            Assert.Equal("990", Game.Text("AutoSpinsCount"));
+            Assert.False(Interactable("AddAutoSpinsBtn"));
+            for (int i = 0; i < 100; i++) Touch.Click("RemoveAutoSpinsBtn");
+            Assert.Equal("10", Game.Text("AutoSpinsCount"));
+            Assert.False(Interactable("RemoveAutoSpinsBtn"));
+
+            Touch.Click("AutoSpinBtn");
+            Assert.Equal("STOP", AutoText());
+            game.Until(() => game.Received("users.sign_in_game") == 1);
+            Assert.Equal("9", Game.Text("AutoSpinsCount"));
+        }
+    }
+
+    [Fact]
+    public void PickBonusPlaysRoundsAndCollects()
+    {
+        using (Game game = Open(GameName.Pirates))
+        {
+            Land(game, GameName.Pirates, 12, 0, 1, 2);
+            game.Server.NextBonusPicks.Enqueue(true);
+            game.Server.NextBonusPicks.Enqueue(false);
+            Touch.Click("SpinBtn");
+            game.Until(() => Touch.Find("PiratesBonus(Clone)/Choice_2") != null);
+            game.Wait(0.5f);
+            Assert.False(Touch.Find("Pirates(Clone)/SlotCamera") != null);
+            Assert.Equal(1, game.Received("users.play-bonus-game"));
+
+            Touch.Click("Choice_2");
+            Assert.Equal("+" + SlotBonus.Instance.Coins, Game.Text("Choice_2/Coins"));
+            Assert.Equal(SlotBonus.Instance.OtherCoins[2] > 0 ? "+" + SlotBonus.Instance.OtherCoins[2] : "Game\nOver", Game.Text("Choice_3/Coins"));
+            Assert.False(Interactable("Choice_0"));
+            game.Until(() => Game.Text("Choice_2/Coins") == "");
+            Assert.Equal(2, game.Received("users.play-bonus-game"));
+            Assert.True(Interactable("Choice_0"));
+
+            Touch.Click("Choice_0");
+            Assert.Equal("Game\nOver", Game.Text("Choice_0/Coins"));
+            game.Until(() => Touch.Find("BonusWinPopup") != null);
+            Assert.Equal(string.Format("{0:n0}", SlotBonus.Instance.Result).Replace(',', ' '), Game.Text("BonusWinCoins"));
+            Touch.Click("BonusWinPopup/CollectBtn");
+            game.Until(() => Touch.Find("PiratesBonus(Clone)") == null && Touch.Find("Pirates(Clone)/SlotCamera") != null);
+            game.Until(() => Game.Text("MobileHeaderCanvas(Clone)/Balance") == Balance(game));
+        }
+    }
+
+    [Fact]
+    public void ChicagoPerkBarFillsAndCollects()
+    {
+        using (Game game = Open(GameName.Chicago, me => me.Perks[16] = new[]
+        {
+            new GameServer.PerkState { Count = 19, Money = 5000 }, new GameServer.PerkState { Count = 3, Money = 300 },
+        }))
+        {
+            Assert.Equal("19/20", Game.Text("LeftToolbarText"));
+            Assert.Equal("5 000$", Game.Text("LeftToolbarMoney"));
+            Assert.Equal("3/20", Game.Text("RightToolbarText"));
+            Land(game, GameName.Chicago, 13, 1);
+            Touch.Click("SpinBtn");
+            game.Until(() => Touch.Find("LeftToolbarPopup") != null);
+            Assert.Equal("5 100 COINS", Game.Text("LeftToolbarDescription"));
+            Assert.Equal("20/20", Game.Text("LeftToolbarText"));
+            Touch.Click("LeftCollectBtn");
+            Assert.Null(Touch.Find("LeftToolbarPopup"));
+            Assert.Equal("0/20", Game.Text("LeftToolbarText"));
+            Assert.Equal("0$", Game.Text("LeftToolbarMoney"));
+            Assert.Equal("3/20", Game.Text("RightToolbarText"));
+            game.Until(() => Game.Text("MobileHeaderCanvas(Clone)/Balance") == Balance(game) && Interactable("SpinBtn"));
+        }
+    }
+
+    // The index of the card face a choice shows (-1 face down).
+    private static int Card(ChicagoBonus bonus, int choice)
+    {
+        return Array.IndexOf(bonus.CardsSprites, bonus.ChoicesBtn[choice].GetComponent<UnityEngine.UI.Image>().sprite);
+    }
+
+    [Fact]
+    public void CardDuelDealsCardsByAction()
+    {
+        using (Game game = Open(GameName.Chicago))
+        {
+            Land(game, GameName.Chicago, 12, 0, 1, 2);
+            game.Server.NextBonusPicks.Enqueue(true);
+            game.Server.NextBonusPicks.Enqueue(false);
+            Touch.Click("SpinBtn");
+            game.Until(() => Touch.Find("Dialog_1/Text") != null && Game.Text("Dialog_1/Text") == "Your turn.\nChoose 1 of 5 cards.");
+            game.Until(() => Interactable("Choice_1"));
+            ChicagoBonus bonus = UnityEngine.Object.FindObjectsOfType<ChicagoBonus>().Single();
+
+            // WIN: the player's card beats the dealer's, which lies on another choice.
+            Touch.Click("Choice_1");
+            game.Until(() => Game.Text("Choice_1/Coins") != "");
+            int dealer = Enumerable.Range(0, 5).Single(i => i != 1 && Card(bonus, i) >= 0);
+            Assert.True(Card(bonus, 1) >= Card(bonus, dealer) + 4);
+            Assert.Contains(SlotBonus.Instance.Coins + "</color></b> coins.", Game.Text("Dialog_1/Text"));
+
+            // The next round deals again; LOSE: the dealer's card is higher, then the win popup.
+            game.Until(() => Interactable("Choice_0") && Enumerable.Range(0, 5).All(i => Card(bonus, i) < 0));
+            Assert.Equal(2, game.Received("users.play-bonus-game"));
+            Assert.Equal("Don’t try to cheat!\nChoose 1 of 5 cards.", Game.Text("Dialog_0/Text"));
+            Touch.Click("Choice_0");
+            game.Until(() => Enumerable.Range(0, 5).Count(i => Card(bonus, i) >= 0) == 2);
+            dealer = Enumerable.Range(1, 4).Single(i => Card(bonus, i) >= 0);
+            Assert.True(Card(bonus, dealer) >= Card(bonus, 0) + 4);
+            game.Until(() => Touch.Find("BonusWinPopup") != null);
+            Assert.Equal("Game\nOver", Game.Text("Choice_0/Coins"));
+            Touch.Click("BonusWinPopup/CollectBtn");
+            game.Until(() => Touch.Find("Chicago(Clone)/SlotCamera") != null);
+        }
+    }
+
+    [Fact]
+    public void PumpkinsShowTheirCoins()
+    {
+        using (Game game = Open(GameName.CreepyHalloween))
+        {
+            Land(game, GameName.CreepyHalloween, 12, 2, 3, 4);
+            game.Server.NextBonusPicks.Enqueue(true);
+            game.Server.NextBonusPicks.Enqueue(false);
+            Touch.Click("SpinBtn");
+            game.Until(() => Touch.Find("CreepyHalloweenBonus(Clone)/Dialog") != null
+                && Game.Text("CreepyHalloweenBonus(Clone)/Dialog") == "Choose one of the holiday pumpkins and have a look what's inside.");
+            Assert.True(Interactable("Pumpkin_2/ItemBtn"));
+
+            Touch.Click("Pumpkin_2/ItemBtn");
+            Assert.Equal("+" + UtilsHelper.NumberWithSpaces(SlotBonus.Instance.Coins), Game.Text("Pumpkin_2/Coins"));
+            Assert.Equal("", Game.Text("Pumpkin_3/Coins"));
+            game.Until(() => Game.Text("CreepyHalloweenBonus(Clone)/Dialog") == "Try again.");
+            Assert.False(Interactable("Pumpkin_2/ItemBtn"));
+            Assert.True(Interactable("Pumpkin_0/ItemBtn"));
+
+            Touch.Click("Pumpkin_0/ItemBtn");
+            Assert.Equal("GAME\nOVER", Game.Text("Pumpkin_0/Coins"));
+            game.Until(() => Touch.Find("BonusWinPopup") != null);
+            Assert.Equal(2, game.Received("users.play-bonus-game"));
+            Touch.Click("BonusWinPopup/CollectBtn");
+            game.Until(() => Touch.Find("CreepyHalloween(Clone)/SlotCamera") != null);
+            game.Until(() => Game.Text("MobileHeaderCanvas(Clone)/Balance") == Balance(game));
+        }
+    }
+
+    [Fact]
+    public void WildsBulletsAndPayTablePages()
+    {
+        using (Game game = Open(GameName.WildWest, me => me.Perks[11] = new[] { new GameServer.PerkState { Count = 2 } }))
+        {
+            Assert.Equal("2", Game.Text("BulletsCountText"));
+            Assert.Equal(2, Game.Count("Bullets_0") + Game.Count("Bullets_1") + Game.Count("Bullets_2"));
+            Land(game, GameName.WildWest, 13, 1);
+            Touch.Click("SpinBtn");
+            game.Until(() => Game.Text("BulletsCountText") == "3");
+            Assert.NotNull(Touch.Find("Bullets_2"));
+            Assert.Null(Touch.Find("Bullets_3"));
+            game.Until(() => Interactable("SpinBtn"));
+
+            // Pay table: three pages, the arrows stop at either end, back to the game.
+            Touch.Click("ShowPayTableBtn");
+            game.Wait(0.1f);
+            Assert.NotNull(Touch.Find("Page_0"));
+            Assert.False(Interactable("PrevPage"));
+            Touch.Click("NextPage");
+            Touch.Click("NextPage");
+            Assert.NotNull(Touch.Find("Page_2"));
+            Assert.Null(Touch.Find("Page_0"));
+            Assert.False(Interactable("NextPage"));
+            Touch.Click("PrevPage");
+            Assert.NotNull(Touch.Find("Page_1"));
+            Assert.True(Interactable("NextPage") && Interactable("PrevPage"));
+            Touch.Click("BackToGameBtn");
+            Assert.Null(Touch.Find("PayTablePanel"));
+            Assert.NotNull(Touch.Find("SpinBtn"));
+        }
+        using (Game game = Open(GameName.NightRiders))
+        {
+            Land(game, GameName.NightRiders, 10, 0, 1, 2);
+            Touch.Click("SpinBtn");
+            game.Until(() => Touch.Find("Wilds_0") != null);
+            Assert.NotNull(Touch.Find("Wilds_2"));
+            Assert.Null(Touch.Find("Wilds_3"));
+        }
+    }
+
+    [Fact]
+    public void TreeFlagAndMayaShowAWin()
+    {
+        foreach (GameName name in new[] { GameName.Cats, GameName.Knights, GameName.Maya })
+        {
+            using (Game game = Open(name))
+            {
+                Land(game, name, 0, 0, 1, 2);
+                Touch.Click("SpinBtn");
+                game.Until(() => Interactable("SpinBtn") && Me(game).LastWin > 0);
+                SlotsEngine engine = SlotsEngine.Instance;
+                if (engine is CatsEngine cats)
+                {
+                    Assert.True(cats.TreeAnim.GetBool("Show"));
+                    Assert.Equal(Me(game).LastWin.ToString("#,##0"), cats.TreeCoins.text);
+                }
+                if (engine is KnightsEngine knights)
+                {
+                    Assert.True(knights.FlagAnim.GetBool("Show"));
+                    Assert.Equal(Me(game).LastWin.ToString("#,##0"), knights.FlagCoins.text);
+                }
+                if (engine is MayaEngine maya) Assert.True(maya.WinAnim.GetBool("Win"));
+            }
+        }
+    }
+}

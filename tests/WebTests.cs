@@ -1,0 +1,167 @@
+using System.Linq;
+using Facebook.Unity.Example;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+using Xunit;
+
+public class WebTests
+{
+    // The web program from its start to the lobby, the registration bonus collected.
+    private static Game Lobby()
+    {
+        Game game = new Game(Scenes.WebStart);
+        game.Until(() => Touch.Find("RegistrationBonus(Clone)/Coins") != null && Game.Text("RegistrationBonus(Clone)/Coins") != "");
+        Touch.Click("RegistrationBonus(Clone)/CollectBtn");
+        game.Until(() => Game.Text("LobbyHeader/Balance") == "50 000");
+        return game;
+    }
+
+    // An icon, picked by its lock (all icons share one path).
+    private static void Send<T>(bool locked, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
+    {
+        WebIcon icon = Object.FindObjectsOfType<WebIcon>().First(i => i.LockPanel != null && i.LockPanel.activeSelf == locked);
+        ExecuteEvents.Execute(icon.gameObject, new PointerEventData(EventSystem.current), handler);
+    }
+
+    [Fact]
+    public void WebLobbyAndHeaders()
+    {
+        using (Game game = Lobby())
+        {
+            // Icon pages: eight icons a page, the big icon on page one only.
+            Assert.Equal((MenuModel.Instance.SlotsOrder.Length + 7) / 8, Game.Count("IconPage(Clone)"));
+            Assert.Equal(8, Game.Count("WebIcon(Clone)"));
+            Assert.NotNull(Touch.Find("BigIconBtn"));
+            Assert.False(Touch.Find("LeftIconArrow").GetComponent<Button>().interactable);
+            Touch.Click("RightIconArrow");
+            Assert.Null(Touch.Find("BigIconBtn"));
+            Assert.True(Touch.Find("LeftIconArrow").GetComponent<Button>().interactable);
+            Assert.True(Touch.Find("IconsPages/Content").transform.GetChild(1).GetComponent<Toggle>().isOn);
+            Touch.Find("IconsPages/Content").transform.GetChild(0).GetComponent<Toggle>().isOn = true;
+            Assert.NotNull(Touch.Find("BigIconBtn"));
+
+            // Daily bonus: a step taken, the countdown, the wheel ready.
+            Assert.Equal("TAKE YOUR BONUS", Game.Text("DailyBonusText"));
+            Touch.Click("DailyBonusBtn");
+            game.Until(() => Game.Text("LobbyHeader/Balance") == "52 000");
+            Assert.Null(Touch.Find("DailyBonusStep_4"));
+            Assert.StartsWith("+1 COIN IN 23:59:", Game.Text("DailyBonusText"));
+            Assert.Equal("4000$", Game.Text("DailyBonusCoins"));
+            game.Until(() => Touch.Find("DailyBonusStartShare(Clone)/CloseBtn") != null);
+            Touch.Click("DailyBonusStartShare(Clone)/CloseBtn");
+            Assert.Equal("1", Game.Text("WoFCountTxt"));
+            Assert.Equal("00:00:00", Game.Text("WoFTimerTxt"));
+
+            // Links and store buttons.
+            Touch.Click("TickerBtn");
+            Assert.Equal("https://www.facebook.com/SamplePage/", EngineHost.LastOpenedUrl);
+            Touch.Click("SupportBtn");
+            Assert.Equal("http://site.example/#contacts", EngineHost.LastOpenedUrl);
+            Touch.Click("HeaderAdds/LikeBtn");
+            Assert.Equal("https://www.facebook.com/ExampleStudioPage/", EngineHost.LastOpenedUrl);
+            Touch.Click("MainMenu/AndroidStoreBtn");
+            game.Until(() => Touch.Find("DownloadMobilesPopup(Clone)/CloseBtn") != null);
+            Touch.Click("DownloadMobilesPopup(Clone)/IOSStoreBtn");
+            Assert.Equal("http://downloads.example/ios", EngineHost.LastOpenedUrl);
+            Touch.Click("DownloadMobilesPopup(Clone)/CloseBtn");
+            Image comingSoon = Touch.Find("MainMenu/IOSComingSoon").GetComponent<Image>();
+            Touch.Run("hover MainMenu/IOSStoreBtn", null);
+            game.Wait(1);
+            Assert.Equal(1f, comingSoon.color.a);
+            Touch.Run("leave MainMenu/IOSStoreBtn", null);
+            game.Wait(1);
+            Assert.Equal(0f, comingSoon.color.a);
+
+            // Friends and gifts panels, full screen, the header offers.
+            Touch.Click("ShowFriendsBtn");
+            Assert.NotNull(Touch.Find("FriendsPanel/Mask/FriendsPanel/CloseBtn"));
+            Touch.Click("ShowGiftsBtn");
+            game.Until(() => Touch.Find("GiftsPanel") != null);
+            Touch.Click("FullScreenTgl");
+            Assert.True(Screen.fullScreen);
+            Assert.True(Touch.Find("FullScreenTgl").GetComponent<UIToggle>().isOn);
+            Touch.Click("HeaderAdds/BuyGamesBtn");
+            game.Until(() => Touch.Find("StandardOffer(Clone)/GamesPanel") != null);
+            Assert.Null(Touch.Find("StandardOffer(Clone)/CoinsPanel"));
+            Touch.Click("HeaderAdds/GetGiftBtn");
+            game.Until(() => Touch.Find("StandardOffer(Clone)/CloseBtn") != null);
+            Touch.Click("StandardOffer(Clone)/CloseBtn");
+            game.Until(() => Touch.Find("LowMoneyLevelShare(Clone)") != null);
+        }
+    }
+
+    [Fact]
+    public void WebHeadersInLobbyAndGame()
+    {
+        using (Game game = Lobby())
+        {
+            // A locked icon shows the level it needs on hover.
+            Send(true, ExecuteEvents.pointerEnterHandler);
+            Assert.StartsWith("Need Level ", Game.Text("WebIcon(Clone)/TooltipMask/TooltipPanel/LockText"));
+
+            // VIP x2 time from the socket shows in the lobby header.
+            game.Server.WithState(s => s.Sessions.Values.First().VipX2Until = s.Now.AddDays(1).AddSeconds(30));
+            game.Until(() => Touch.Find("LobbyHeader/X2Panel/X2TimeText") != null);
+            Assert.StartsWith("1 Day 00:00:", Game.Text("X2TimeText"));
+
+            // A slot: the game header replaces the lobby header, its timers cycle, a spin plays the piggy.
+            Send(false, ExecuteEvents.pointerClickHandler);
+            game.Until(() => Touch.Find("GameHeader/LobbyBtn") != null && SlotInterface.Instance != null);
+            Assert.Null(Touch.Find("LobbyHeader"));
+            game.Wait(2);
+            Assert.Matches(@"^\d\d:\d\d:\d\d$", Game.Text("SpecialOfferTimer/Timer"));
+            game.Wait(10);
+            Assert.Null(Touch.Find("SpecialOfferTimer"));
+            Assert.Matches(@"^\d\d:\d\d:\d\d$", Game.Text("DailyOfferTimer/Timer"));
+            Touch.Click("SpinBtn");
+            Assert.True(Touch.Find("GameHeader/PigCoinsAnim").GetComponent<Animator>().GetBool("Play"));
+            game.Until(() => game.Received("users.sign_in_game") == 1);
+        }
+    }
+
+    [Fact]
+    public void LibraryParts()
+    {
+        using (Game game = new Game(Scenes.WebStart))
+        {
+            game.Until(() => Touch.Find("RegistrationBonus(Clone)/Coins") != null);
+
+            // switchToRectTransform: the anchored position that puts one rect over another in another panel.
+            RectTransform from = (RectTransform)new GameObject("From", typeof(RectTransform)).transform;
+            RectTransform panel = (RectTransform)new GameObject("Panel", typeof(RectTransform)).transform;
+            RectTransform to = (RectTransform)new GameObject("To", typeof(RectTransform)).transform;
+            to.SetParent(panel, false);
+            from.sizeDelta = new Vector2(20, 10);
+            from.position = new Vector3(100, 50, 0);
+            panel.position = new Vector3(30, 20, 0);
+            to.anchoredPosition = from.switchToRectTransform(to);
+            Assert.Equal(new Vector3(100, 50, 0), to.position);
+
+            // VRCursor follows the mouse, scaled, and tells VRInputModule.
+            VRCursor cursor = new GameObject("Cursor").AddComponent<VRCursor>();
+            cursor.xSens = 2;
+            cursor.ySens = 0.5f;
+            Input.mousePosition = new Vector3(100, 40, 0);
+            EngineHost.RunFrames(2);
+            Assert.Equal(new Vector3(200, 19, 0), cursor.transform.position);
+            Assert.Equal(new Vector3(200, 19, 0), VRInputModule.cursorPosition);
+
+            // The example's Pay row: the Facebook stand-in answers unpaid.
+            MenuBase pay = (MenuBase)new GameObject("Pay").AddComponent(typeof(WebMainMenu).Assembly.GetType("Facebook.Unity.Example.Pay"));
+            pay.Enter("Product: ", "coins_1");
+            pay.Press("Call Pay");
+            game.Until(() => pay.LastResponse != null);
+            Assert.Contains("User canceled the order.", pay.LastResponse);
+
+            // FacebookPayments: the unpaid answer is sent for verification and credits nothing.
+            game.Server.WithState(s => s.Preorders.Add(new GameServer.Preorder { RequestId = 77, ProductId = "coins_1", Buyer = s.Sessions.Values.First() }));
+            PlatformsHelper.IsPlatformDialogActive = true;
+            new AlveMex.Payment.FacebookPayments().Pay("77", "coins_1");
+            game.Until(() => game.Received("users.payment-verification") == 1 && !PlatformsHelper.IsPlatformDialogActive);
+            Assert.Equal("1383010", game.Server.RequestsOf("users.payment-verification")[0].Data["info"]["error_code"].ToString());
+            Assert.False(game.Server.WithState(s => s.Preorders[0].Paid));
+        }
+    }
+}
