@@ -1,7 +1,7 @@
 /*
  * The touch screen and the renderer of the Player: finds active objects by name or path (A/B),
  * clicks, types, hovers and leaves them, delivers an opened notification, and prints the screen
- * (each active object's path and text). Tests drive the program through the same lines.
+ * (each active object's path, picture and text). Tests drive the program through the same lines.
  */
 using System;
 using System.Collections.Generic;
@@ -44,10 +44,16 @@ public static class Touch
         return 0;
     }
 
-    // The active object so named (or so ending in path A/B) that holds a control, else any such object.
+    // The active object so named (or so ending in path A/B) that holds a control, else any such
+    // object; NAME#N is the N-th (from 1) so named, in screen order.
     public static GameObject Find(string name)
     {
-        GameObject[] found = Active().Where(t => Path(t) == name || Path(t).EndsWith("/" + name)).Select(t => t.gameObject).ToArray();
+        int hash = name.LastIndexOf('#');
+        int index = hash > 0 && int.TryParse(name.Substring(hash + 1), out int n) ? n : 0;
+        if (index > 0) name = name.Substring(0, hash);
+        GameObject[] found = Active().OrderBy(Path, StringComparer.Ordinal)
+            .Where(t => Path(t) == name || Path(t).EndsWith("/" + name)).Select(t => t.gameObject).ToArray();
+        if (index > 0) return index <= found.Length ? found[index - 1] : null;
         return found.FirstOrDefault(IsControl) ?? found.FirstOrDefault();
     }
 
@@ -69,7 +75,9 @@ public static class Touch
         foreach (Transform t in Active().OrderBy(Path, StringComparer.Ordinal))
         {
             string text = Text(t.gameObject);
-            screen.AppendLine(text == null ? Path(t) : Path(t) + ": " + text.Replace("\n", "\\n"));
+            Image image = t.GetComponents<Image>().FirstOrDefault();
+            string picture = image != null && image.sprite != null ? " [" + image.sprite.name + "]" : "";
+            screen.AppendLine(Path(t) + picture + (text == null ? "" : ": " + text.Replace("\n", "\\n")));
         }
         return screen.ToString();
     }
