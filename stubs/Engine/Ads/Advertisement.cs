@@ -38,13 +38,10 @@ namespace UnityEngine.Advertisements
 
         public static void Show(string placementId, ShowOptions showOptions = null)
         {
-            Action once = null;
-            once = () =>
+            EngineHost.Later(() =>
             {
-                EngineHost.Frame -= once;
                 if (showOptions != null && showOptions.resultCallback != null) showOptions.resultCallback(ShowResult.Finished);
-            };
-            EngineHost.Frame += once;
+            });
         }
     }
 }

@@ -36,7 +36,7 @@ namespace Facebook.Unity
             string javascriptSDKLocale = "en_US", HideUnityDelegate onHideUnity = null, InitDelegate onInitComplete = null)
         {
             IsInitialized = true;
-            if (onInitComplete != null) Later(() => onInitComplete());
+            if (onInitComplete != null) EngineHost.Later(() => onInitComplete());
         }
 
         public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null,
@@ -162,18 +162,8 @@ namespace Facebook.Unity
 
         private static void Answer<T>(FacebookDelegate<T> callback, T result) where T : IResult
         {
-            if (callback != null) Later(() => callback(result));
+            if (callback != null) EngineHost.Later(() => callback(result));
         }
 
-        private static void Later(Action action)
-        {
-            Action once = null;
-            once = () =>
-            {
-                EngineHost.Frame -= once;
-                action();
-            };
-            EngineHost.Frame += once;
-        }
     }
 }

@@ -72,7 +72,7 @@ namespace Firebase.Messaging
                 _tokenReceived += value;
                 if (_token == null) _token = "stand-in-fcm-" + Guid.NewGuid().ToString("N");
                 string token = _token;
-                Later(() =>
+                EngineHost.Later(() =>
                 {
                     if (_tokenReceived != null && Array.IndexOf(_tokenReceived.GetInvocationList(), value) >= 0)
                     {
@@ -88,7 +88,7 @@ namespace Firebase.Messaging
             add
             {
                 _messageReceived += value;
-                if (_pending.Count > 0) Later(Pump);
+                if (_pending.Count > 0) EngineHost.Later(Pump);
             }
             remove { _messageReceived -= value; }
         }
@@ -109,7 +109,7 @@ namespace Firebase.Messaging
                 Priority = "high",
                 RawData = new byte[0]
             });
-            Later(Pump);
+            EngineHost.Later(Pump);
         }
 
         private static void Pump()
@@ -122,15 +122,5 @@ namespace Firebase.Messaging
             }
         }
 
-        private static void Later(Action action)
-        {
-            Action once = null;
-            once = () =>
-            {
-                EngineHost.Frame -= once;
-                action();
-            };
-            EngineHost.Frame += once;
-        }
     }
 }

@@ -112,23 +112,13 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             Store store = new Store(listener, builder._products);
-            Later(() =>
+            EngineHost.Later(() =>
             {
                 if (store.Empty) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
                 else listener.OnInitialized(store, store);
             });
         }
 
-        internal static void Later(Action action)
-        {
-            Action once = null;
-            once = () =>
-            {
-                EngineHost.Frame -= once;
-                action();
-            };
-            EngineHost.Frame += once;
-        }
 
         private sealed class Store : IStoreController, IExtensionProvider
         {
@@ -146,7 +136,7 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(string productId)
             {
                 Product product = _products.Find(p => p.definition.id == productId);
-                Later(() =>
+                EngineHost.Later(() =>
                 {
                     if (product == null)
                     {

@@ -79,6 +79,18 @@ public static class EngineHost
         LoadPendingScene();
     }
 
+    // For the SDK stand-ins: runs action once, on the next Frame (an SDK answers asynchronously).
+    internal static void Later(Action action)
+    {
+        Action once = null;
+        once = () =>
+        {
+            Frame -= once;
+            action();
+        };
+        Frame += once;
+    }
+
     public static void RunFrames(int count)
     {
         for (int i = 0; i < count; i++) RunFrame();
