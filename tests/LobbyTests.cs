@@ -160,6 +160,27 @@ public class LobbyTests
     }
 
     [Fact]
+    public void DailyBonusFromTheStandardOffer()
+    {
+        using (Game game = new Game())
+        {
+            DeviceLobby(game);
+            Touch.Click("MobileHeaderCanvas(Clone)/BuyBtn");
+            game.Until(() => Touch.Find("StandardOffer(Clone)/DailyBonusBtn/DailyBonusSum") != null && Game.Text("StandardOffer(Clone)/DailyBonusBtn/DailyBonusSum") == "2000$");
+            game.Wait(0.5f);
+            Touch.Click("StandardOffer(Clone)/DailyBonusBtn");
+            game.Until(() => Game.Text(Balance) == "52 000" && Touch.Find("StandardOffer(Clone)/DailyBonusTimer") != null
+                && Game.Text("StandardOffer(Clone)/DailyBonusTimer").StartsWith("4000$ IN 23:59:"));
+            Assert.Equal(1, game.Received("users.daily-bonus-get-coins"));
+            Assert.Null(Touch.Find("StandardOffer(Clone)/DailyBonusBtn"));
+
+            // The step-1 share popup waits for the offer to close.
+            Touch.Click("StandardOffer(Clone)/CloseBtn");
+            game.Until(() => Touch.Find("DailyBonusStartShare(Clone)") != null);
+        }
+    }
+
+    [Fact]
     public void LeaderboardShowsTheFourTabs()
     {
         using (Game game = new Game())
