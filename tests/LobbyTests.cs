@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -293,6 +294,20 @@ public class LobbyTests
                     Console.SetError(console);
                 }
                 Assert.Contains("10000000000002", log.ToString());
+
+                // UpdateFriends drops friends the server no longer lists, updates the others and orders them by level.
+                const string alex = "10000000000002", maria = "10000000000003";
+                FacebookController.Instance.UpdateFriends(new Dictionary<string, int> { { alex, 9 } }, new Dictionary<string, int> { { alex, 60 } });
+                Assert.Equal(new[] { alex }, SocialLoginModel.Friends.Keys.ToArray());
+                Assert.Equal("9", SocialLoginModel.Friends[alex].Level);
+                Assert.Equal(60, SocialLoginModel.Friends[alex].TimeToSendGift);
+                game.Until(() => !Names("FriendItem(Clone)/Name").Contains("Maria Friend"));
+                Dictionary<string, int> levels = new Dictionary<string, int> { { alex, 2 }, { maria, 8 } };
+                FacebookController.Instance.UpdateFriends(levels, new Dictionary<string, int>());
+                Assert.Equal(0, SocialLoginModel.Friends[alex].TimeToSendGift);
+                game.Until(() => SocialLoginModel.Friends.ContainsKey(maria));
+                FacebookController.Instance.UpdateFriends(levels, new Dictionary<string, int>());
+                Assert.Equal(new[] { maria, alex }, SocialLoginModel.Friends.Keys.ToArray());
             }
         }
         finally
