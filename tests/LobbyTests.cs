@@ -133,6 +133,13 @@ public class LobbyTests
             Assert.True(jackpot.JackpotPanel.activeSelf);
             game.Server.WithState(s => s.Jackpots[jackpotGame] = 123456);
             game.Until(() => jackpot.JackpotCounter.text == "123 456$");
+
+            // The lock follows OpenedSlots: a level that opens the game unlocks its icon on the next update.
+            int level = MenuModel.Instance.SlotsLevels[((int)lockedGame).ToString()];
+            game.Server.WithState(s => { GameServer.Player p = s.Players.Values.First(); p.Level = level; p.Experience = GameServer.Server.LevelStart(level); });
+            NetworkConnection.Instance.GetUpdatedData();
+            game.Until(() => MenuModel.Instance.OpenedSlots.Contains(lockedGame) && locked.GetComponent<Button>().interactable);
+            Assert.True(locked.LockPanel == null || !locked.LockPanel.activeInHierarchy);
         }
     }
 
