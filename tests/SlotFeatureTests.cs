@@ -30,6 +30,15 @@ public class SlotFeatureTests
         return game;
     }
 
+    // A spin that lands the bonus symbol on the reels given; the bonus's first pick wins, the second loses.
+    private static void SpinIntoBonus(Game game, GameName name, params int[] reels)
+    {
+        Land(game, name, 12, reels);
+        game.Server.NextBonusPicks.Enqueue(true);
+        game.Server.NextBonusPicks.Enqueue(false);
+        Touch.Click("SpinBtn");
+    }
+
     // Stops that show symbol in the top row of the reels given.
     private static void Land(Game game, GameName name, int symbol, params int[] reels)
     {
@@ -114,10 +123,7 @@ public class SlotFeatureTests
     {
         using (Game game = Open(GameName.Pirates))
         {
-            Land(game, GameName.Pirates, 12, 0, 1, 2);
-            game.Server.NextBonusPicks.Enqueue(true);
-            game.Server.NextBonusPicks.Enqueue(false);
-            Touch.Click("SpinBtn");
+            SpinIntoBonus(game, GameName.Pirates, 0, 1, 2);
             game.Until(() => Touch.Find("PiratesBonus(Clone)/Choice_2") != null);
             game.Wait(0.5f);
             Assert.False(Touch.Find("Pirates(Clone)/SlotCamera") != null);
@@ -177,10 +183,7 @@ public class SlotFeatureTests
     {
         using (Game game = Open(GameName.Chicago))
         {
-            Land(game, GameName.Chicago, 12, 0, 1, 2);
-            game.Server.NextBonusPicks.Enqueue(true);
-            game.Server.NextBonusPicks.Enqueue(false);
-            Touch.Click("SpinBtn");
+            SpinIntoBonus(game, GameName.Chicago, 0, 1, 2);
             game.Until(() => Touch.Find("Dialog_1/Text") != null && Game.Text("Dialog_1/Text") == "Your turn.\nChoose 1 of 5 cards.");
             game.Until(() => Interactable("Choice_1"));
             ChicagoBonus bonus = UnityEngine.Object.FindObjectsOfType<ChicagoBonus>().Single();
@@ -212,10 +215,7 @@ public class SlotFeatureTests
     {
         using (Game game = Open(GameName.CreepyHalloween))
         {
-            Land(game, GameName.CreepyHalloween, 12, 2, 3, 4);
-            game.Server.NextBonusPicks.Enqueue(true);
-            game.Server.NextBonusPicks.Enqueue(false);
-            Touch.Click("SpinBtn");
+            SpinIntoBonus(game, GameName.CreepyHalloween, 2, 3, 4);
             game.Until(() => Touch.Find("CreepyHalloweenBonus(Clone)/Dialog") != null
                 && Game.Text("CreepyHalloweenBonus(Clone)/Dialog") == "Choose one of the holiday pumpkins and have a look what's inside.");
             Assert.True(Interactable("Pumpkin_2/ItemBtn"));
