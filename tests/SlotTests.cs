@@ -173,12 +173,30 @@ public class SlotTests
             game.Server.SetNextStops(Stops(GameName.Pirates, r => r.LineWin == 0 && r.Scatters < 3 && r.BonusSymbols < 3));
             Touch.Click("SpinBtn");
             game.Until(() => Touch.Find("LevelUp(Clone)") != null);
-        game.Wait(1);
+            game.Wait(1);
             Assert.Equal("2", Game.Text("MobileHeaderCanvas(Clone)/Level"));
             game.Wait(0.5f);
             Touch.Click("LevelUp(Clone)/ContinueBtn");
             game.Until(() => Touch.Find("OpenGame(Clone)") != null);
             Assert.Contains(GameName.FrozenQueen, MenuModel.Instance.OpenedSlots);
+        }
+    }
+
+    [Fact]
+    public void MiniGamePopupFollowsTheSpinThatStartsIt()
+    {
+        using (Game game = new Game())
+        {
+            OpenSlot(game, GameName.Pirates);
+            game.Server.NextMiniGame = true;
+            game.Server.SetNextStops(Stops(GameName.Pirates, r => r.LineWin == 0 && r.Scatters < 3 && r.BonusSymbols < 3));
+            Touch.Click("SpinBtn");
+            game.Until(() => Touch.Find("MiniGame(Clone)/CloseBtn") != null);
+            Assert.False(SlotElements.StartMiniGame);
+            Touch.Click("MiniGame(Clone)/CloseBtn");
+            game.Until(() => Touch.Find("MiniGame(Clone)") == null && Touch.Find("SpinBtn").GetComponent<Button>().interactable);
+            Spin(game, Stops(GameName.Pirates, r => r.LineWin == 0 && r.Scatters < 3 && r.BonusSymbols < 3));
+            Assert.Null(Touch.Find("MiniGame(Clone)"));
         }
     }
 

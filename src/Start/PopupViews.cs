@@ -26,6 +26,7 @@ internal static class PopupViews
         Popup(PopupName.DailyBonusStartShare, go => Share(go, FBShareType.DailyBonusStart));
         Popup(PopupName.DailyBonusEndShare, go => Share(go, FBShareType.DailyBonusEnd));
         Popup(PopupName.LowMoneyLevelShare, go => Share(go, FBShareType.LowMoneyLevel));
+        Popup(PopupName.MiniGame, go => Share(go, FBShareType.MiniGame));
         Popup(PopupName.WheelOfFortunePopup, go => go.AddComponent<WoFPopup>());
         Popup(PopupName.NoMoreMoney, go => go.AddComponent<NoMoreMoneyPopup>());
         Popup(PopupName.ConnectToFB, go => go.AddComponent<ConnectToFBPopup>());

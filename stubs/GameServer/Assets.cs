@@ -41,7 +41,7 @@ namespace GameServer
         /// <summary>The popups the project has a view for: these get a URL under /Popups/, the rest "None".</summary>
         public static readonly HashSet<int> PopupViews = new HashSet<int>
         {
-            1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 14, 15, 17, 19, 20, 22, 23, 24, 51, 52, 53, 54,
+            1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 14, 15, 17, 18, 19, 20, 22, 23, 24, 51, 52, 53, 54,
         };
 
         /// <summary>Slot bundles: every slot of the table and the wheel of fortune.</summary>

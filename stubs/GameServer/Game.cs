@@ -26,7 +26,7 @@ namespace GameServer
         public const int NoMoreMoneyCoins = 5000, FacebookLoginCoins = 25000, ShareCoins = 1000;
         public const int GiftCoins = 1000, GiftSpins = 7, LevelUpBonus = 1000, DailyBonusStep = 2000;
         public const int JackpotSeed = 100000, WheelJackpotSeed = 50000, BigWinFactor = 10, BigWinAdsMultiplier = 2;
-        public const int StartBetIndex = 2, WheelGame = 201;
+        public const int StartBetIndex = 2, WheelGame = 201, MiniGameSpins = 50;
         public static readonly TimeSpan DailyInterval = TimeSpan.FromHours(24), WheelInterval = TimeSpan.FromHours(4);
         public static readonly TimeSpan GiftInterval = TimeSpan.FromHours(24), WelcomeBackAfter = TimeSpan.FromDays(3);
         public static readonly TimeSpan VipX2Time = TimeSpan.FromDays(7);
@@ -533,6 +533,7 @@ namespace GameServer
             int[] shown = perks.Select(x => x.Count).ToArray();
             int[] collected = new int[perks.Length];
             Act action;
+            bool miniGame = false;
             if (!paid) action = Act.LOSE;
             else if (free)
             {
@@ -542,6 +543,8 @@ namespace GameServer
             else
             {
                 p.Balance -= total;
+                miniGame = NextMiniGame || ++p.Spins % MiniGameSpins == 0;
+                NextMiniGame = false;
                 AddExperience(p, total);
                 p.PiggyBank += total / 20;
                 if (g.Jackpot) Jackpots[g.Id] += total / 50;
@@ -612,6 +615,7 @@ namespace GameServer
                         });
                 r["data"] = cells;
             }
+            if (miniGame) r["MiniGame"] = new Dictionary<string, object>();
             if (paid && res.Lines.Count > 0)
             {
                 r["win_lines"] = res.Lines.Select(l => l.Rows).ToList();

@@ -142,6 +142,9 @@ namespace GameServer
         /// <summary>The next bonus picks: true wins, false loses; empty is random.</summary>
         public Queue<bool> NextBonusPicks { get; } = new Queue<bool>();
 
+        /// <summary>The next paid spin starts the mini game (else every MiniGameSpins-th paid spin of a player does).</summary>
+        public bool NextMiniGame { get; set; }
+
         /// <summary>Answers the next request (of the action given, or any) with this status, e.g. 101 or 102.</summary>
         public void ForceStatus(int status, string action = null)
         {

@@ -32,6 +32,7 @@ namespace GameServer
         public Dictionary<int, PerkState[]> Perks = new Dictionary<int, PerkState[]>();
         public BonusRound Bonus;
         public int LastWin;
+        public int Spins;
         public int PiggyBank;
         public DateTime VipX2Until;
         public bool VipX2Sent;
