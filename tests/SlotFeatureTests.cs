@@ -113,8 +113,14 @@ public class SlotFeatureTests
 
             Touch.Click("AutoSpinBtn");
             Assert.Equal("STOP", AutoText());
-            game.Until(() => game.Received("users.sign_in_game") == 1);
-            Assert.Equal("9", Game.Text("AutoSpinsCount"));
+            game.Until(() => game.Received("users.sign_in_game") == 3);
+            Assert.Equal("7", Game.Text("AutoSpinsCount"));
+            Touch.Click("AutoSpinBtn");
+            game.Until(() => Interactable("SpinBtn"));
+            int spins = game.Received("users.sign_in_game");
+            game.Wait(8);
+            Assert.Equal(spins, game.Received("users.sign_in_game"));
+            Assert.Null(Touch.Find("AutoSpinsCount"));
         }
     }
 

@@ -3,7 +3,8 @@
  * server serves under Games/ (the bundle's body is the GameName): five reels of tiles, the engine's
  * popups, sounds, a WinLine and the bonus screen it instantiates; in the web program also the
  * game's own interface. The wheel of fortune, the tile prefabs ("Prefabs/FakeTile") and the mobile
- * slot interface ("Prefabs/MobileSlotInterface"), and each slot's blank symbol sprites.
+ * slot interface ("Prefabs/MobileSlotInterface", blank in the web program), and each slot's blank
+ * symbol sprites.
  */
 using System;
 using System.Collections.Generic;
@@ -37,7 +38,7 @@ internal static class SlotViews
         new[] { "BonusPopup" },
     };
 
-    private static GameObject _tile;
+    private static GameObject _tile, _mobileInterface, _noInterface;
     private static Dictionary<GameName, GameObject> _mobile, _web;
 
     public static void RegisterItems()
@@ -46,7 +47,8 @@ internal static class SlotViews
         _web = new Dictionary<GameName, GameObject>();
         _tile = Tile("Tile");
         Resources.Register("Prefabs/FakeTile", Tile("FakeTile"));
-        Resources.Register("Prefabs/MobileSlotInterface", V.Prefab<MobileSlotInterface>("MobileSlotInterface", Interface));
+        _mobileInterface = V.Prefab<MobileSlotInterface>("MobileSlotInterface", Interface);
+        _noInterface = V.Prefab("MobileSlotInterface", root => { });
         foreach (GameName game in Games)
         {
             for (int i = 0; i < Symbols; i++)
@@ -64,6 +66,8 @@ internal static class SlotViews
     public static void RegisterSlots(bool web)
     {
         Dictionary<GameName, GameObject> built = web ? _web : _mobile;
+        // SlotInstantiate adds "Prefabs/MobileSlotInterface" to every slot: the web program's is blank.
+        Resources.Register("Prefabs/MobileSlotInterface", web ? _noInterface : _mobileInterface);
         foreach (GameName game in Games)
         {
             if (!built.ContainsKey(game)) built[game] = V.Prefab(game.ToString(), root => Slot(root, game, web));
