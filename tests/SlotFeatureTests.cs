@@ -80,6 +80,16 @@ public class SlotFeatureTests
             game.Wait(10);
             Assert.Equal(spins, game.Received("users.sign_in_game"));
             Assert.Equal(Balance(game), Game.Text("MobileHeaderCanvas(Clone)/Balance"));
+
+            // A popup breaks it: the big win turns the toggle off.
+            Land(game, GameName.Pirates, 9, 0, 1, 2, 3, 4);
+            Touch.Click("AutoSpinTgl");
+            game.Until(() => Touch.Find("BigWinCollectBtn") != null);
+            Assert.False(Touch.Find("AutoSpinTgl").GetComponent<UnityEngine.UI.Toggle>().isOn);
+            Touch.Click("BigWinCollectBtn");
+            game.Until(() => Interactable("SpinBtn"));
+            game.Wait(5);
+            Assert.Equal(spins + 1, game.Received("users.sign_in_game"));
         }
     }
 
@@ -175,6 +185,37 @@ public class SlotFeatureTests
             Assert.Equal("0$", Game.Text("LeftToolbarMoney"));
             Assert.Equal("3/20", Game.Text("RightToolbarText"));
             game.Until(() => Game.Text("MobileHeaderCanvas(Clone)/Balance") == Balance(game) && Interactable("SpinBtn"));
+            Wilds(game, GameName.Chicago);
+        }
+    }
+
+    // Wilds on the first three reels' top row: the wilds show on those reels only.
+    private static void Wilds(Game game, GameName name)
+    {
+        Land(game, name, 10, 0, 1, 2);
+        Touch.Click("SpinBtn");
+        game.Until(() => Touch.Find("Wilds_0") != null);
+        Assert.NotNull(Touch.Find("Wilds_2"));
+        Assert.Null(Touch.Find("Wilds_3"));
+    }
+
+    [Fact]
+    public void CandyBarFillsAndCollects()
+    {
+        using (Game game = Open(GameName.CreepyHalloween, me => me.Perks[20] = new[] { new GameServer.PerkState { Count = 19, Money = 5000 } }))
+        {
+            Assert.Equal("19/20", Game.Text("ToolbarCount"));
+            Assert.Equal("$5 000", Game.Text("ToolbarMoney"));
+            Land(game, GameName.CreepyHalloween, 13, 1);
+            Touch.Click("SpinBtn");
+            game.Until(() => Touch.Find("ToolbarPopup") != null);
+            Assert.Equal("5 100", Game.Text("ToolbarDescription"));
+            Assert.Equal("20/20", Game.Text("ToolbarCount"));
+            Touch.Click("ToolbarPopup/CollectBtn");
+            Assert.Null(Touch.Find("ToolbarPopup"));
+            Assert.Equal("0/20", Game.Text("ToolbarCount"));
+            game.Until(() => Game.Text("MobileHeaderCanvas(Clone)/Balance") == Balance(game) && Interactable("SpinBtn"));
+            Wilds(game, GameName.CreepyHalloween);
         }
     }
 
@@ -276,11 +317,7 @@ public class SlotFeatureTests
         }
         using (Game game = Open(GameName.NightRiders))
         {
-            Land(game, GameName.NightRiders, 10, 0, 1, 2);
-            Touch.Click("SpinBtn");
-            game.Until(() => Touch.Find("Wilds_0") != null);
-            Assert.NotNull(Touch.Find("Wilds_2"));
-            Assert.Null(Touch.Find("Wilds_3"));
+            Wilds(game, GameName.NightRiders);
         }
     }
 
