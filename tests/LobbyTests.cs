@@ -125,8 +125,9 @@ public class LobbyTests
             MobileIcon badged = IconOf(typed);
             string first = badged.IconType.sprite.name;
             Assert.True(badged.IconType.gameObject.activeSelf);
-            game.Wait(10.5f);
-            Assert.NotEqual(first, badged.IconType.sprite.name);
+            float shown = Time.time;
+            game.Until(() => badged.IconType.sprite.name != first);
+            Assert.True(Time.time - shown <= 10.1f);
 
             int jackpotGame = MenuModel.Instance.SlotsWithJackpot[0];
             MobileIcon jackpot = IconOf((GameName)jackpotGame);

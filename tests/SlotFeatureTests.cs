@@ -164,6 +164,29 @@ public class SlotFeatureTests
     }
 
     [Fact]
+    public void FullBulletsOpenTheBonusWhoseFifthWinEndsIt()
+    {
+        using (Game game = Open(GameName.WildWest, me => me.Perks[11] = new[] { new GameServer.PerkState { Count = 4 } }))
+        {
+            Land(game, GameName.WildWest, 13, 1);
+            game.Server.NextBonusPicks.Enqueue(true);
+            Touch.Click("SpinBtn");
+            game.Until(() => Me(game).Bonus != null);
+            game.Server.WithState(s => s.Players[SystemInfo.deviceUniqueIdentifier].Bonus.Step = 4);
+            game.Until(() => Touch.Find("WildWestBonus(Clone)/Choice_4") != null);
+            game.Wait(0.5f);
+
+            Touch.Click("Choice_4");
+            Assert.Equal(Actions.LASTWIN, SlotBonus.Instance.Action);
+            Assert.Equal("+" + SlotBonus.Instance.Coins, Game.Text("Choice_4/Coins"));
+            game.Until(() => Touch.Find("BonusWinPopup") != null);
+            Assert.Equal(1, game.Received("users.play-bonus-game"));
+            Touch.Click("BonusWinPopup/CollectBtn");
+            game.Until(() => Touch.Find("WildWest(Clone)/SlotCamera") != null && Game.Text("MobileHeaderCanvas(Clone)/Balance") == Balance(game));
+        }
+    }
+
+    [Fact]
     public void ChicagoPerkBarFillsAndCollects()
     {
         using (Game game = Open(GameName.Chicago, me => me.Perks[16] = new[]
