@@ -90,7 +90,8 @@ internal static class SlotViews
         {
             V.Add<Text>("Text", web.AutoSpinBtn).text = "AUTO";
             V.Under(web.AutoSpinPanel, web.AddAutoSpinsBtn, web.RemoveAutoSpinsBtn, web.AutoSpinsCount, web.AutoSpinBtn);
-            V.Off(web.AutoSpinPanel, web.WinAddPanel);
+            // The count panel starts open: WebSlotInterface.Start looks up the AUTO label under it.
+            V.Off(web.WinAddPanel);
         }
     }
 
