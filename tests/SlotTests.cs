@@ -110,6 +110,14 @@ public class SlotTests
             for (int c = 0; c < 5; c++)
                 for (int r = 0; r < 3; r++) Assert.Equal(result.Cells[r, c], shown[r, c]);
 
+            // Stops at the strips' start: the rows above wrap round to the strips' end.
+            int[] first = { 0, 1, 0, 1, 0 };
+            Spin(game, first);
+            int[,] wrapped = SlotConfig.All[3].Window(first, false);
+            shown = ShownSymbols();
+            for (int c = 0; c < 5; c++)
+                for (int r = 0; r < 3; r++) Assert.Equal(wrapped[r, c], shown[r, c]);
+
             Touch.Click("LobbyBtn");
             game.Until(() => Touch.Find("MobileMainMenu") != null && game.Received("users.update-data") > 0);
             Assert.True((bool)game.Server.RequestsOf("users.update-data").Last().Data["exit_from_slot"]);
