@@ -209,19 +209,22 @@ public class SlotTests
     }
 
     [Fact]
-    public void JackpotPopupInDragons()
+    public void JackpotPopupInTheJackpotSlots()
     {
-        using (Game game = new Game())
+        foreach (GameName name in new[] { GameName.Dragons, GameName.Elves, GameName.Farm, GameName.Vampires })
         {
-            OpenSlot(game, GameName.Dragons);
-            int jackpot = game.Server.Jackpots[9];
-            game.Server.SetNextStops(Stops(GameName.Dragons, r => r.JackpotReels == 5 && r.Scatters < 3));
-            Touch.Click("SpinBtn");
-            game.Until(() => Touch.Find("JackpotPopup") != null);
-            game.Wait(5);
-            Assert.True(int.Parse(Game.Text("JackpotPopupText").Replace(" ", "")) >= jackpot);
-            Touch.Click("JackpotPopupBtn");
-            game.Until(() => Touch.Find("JackpotPopup") == null);
+            using (Game game = new Game())
+            {
+                OpenSlot(game, name);
+                int jackpot = game.Server.Jackpots[(int)name];
+                game.Server.SetNextStops(Stops(name, r => r.JackpotReels == 5 && r.Scatters < 3 && r.BonusSymbols < 3));
+                Touch.Click("SpinBtn");
+                game.Until(() => Touch.Find("JackpotPopup") != null);
+                game.Wait(5);
+                Assert.True(int.Parse(Game.Text("JackpotPopupText").Replace(" ", "")) >= jackpot, name.ToString());
+                Touch.Click("JackpotPopupBtn");
+                game.Until(() => Touch.Find("JackpotPopup") == null);
+            }
         }
     }
 
