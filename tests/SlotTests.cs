@@ -42,7 +42,7 @@ public class SlotTests
     }
 
     // Stops of the slot whose spin (bet 5 a line) gives what is asked, found by the server's own rules.
-    private static int[] Stops(GameName name, Func<SpinResult, bool> wanted, bool free = false)
+    internal static int[] Stops(GameName name, Func<SpinResult, bool> wanted, bool free = false)
     {
         SlotConfig g = SlotConfig.All[(int)name];
         System.Random random = new System.Random(1);

@@ -92,6 +92,41 @@ public class WebTests
         }
     }
 
+    // Each slot with its own web interface: a spin, after which that interface gives the spin button back.
+    [Fact]
+    public void EveryWebSlotInterfaceGivesTheSpinBack()
+    {
+        using (Game game = new Game(Scenes.WebStart))
+        {
+            game.Server.WithState(s => s.Players[SystemInfo.deviceUniqueIdentifier] = new GameServer.Player
+            {
+                UserId = SystemInfo.deviceUniqueIdentifier, Name = "Guest", Balance = 1000000, Level = 20,
+                Experience = GameServer.Server.LevelStart(20), Created = game.Server.Now, LastSeen = game.Server.Now,
+            });
+            game.Until(() => Touch.Find("LobbyHeader/Balance") != null && Game.Text("LobbyHeader/Balance") == "1 000 000");
+            System.Reflection.FieldInfo gameName = typeof(Icon).GetField("_iconGameName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            foreach (System.Type view in typeof(WebSlotInterface).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(WebSlotInterface))))
+            {
+                GameName name = (GameName)System.Enum.Parse(typeof(GameName), view.Name.Replace("Interface", ""));
+                game.Until(() => Object.FindObjectsOfType<WebIcon>().Length > 0);
+                while (Touch.Find("LeftIconArrow").GetComponent<Button>().interactable) Touch.Click("LeftIconArrow");
+                WebIcon icon;
+                while ((icon = Object.FindObjectsOfType<WebIcon>().FirstOrDefault(i => (GameName)gameName.GetValue(i) == name)) == null)
+                    Touch.Click("RightIconArrow");
+                ExecuteEvents.Execute(icon.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+                game.Until(() => SlotInterface.Instance != null && SlotInterface.Instance.GetType() == view && Touch.Find("SpinBtn") != null);
+                game.Wait(1);
+                int spins = game.Received("users.sign_in_game");
+                game.Server.SetNextStops(SlotTests.Stops(name, r => r.LineWin > 0 && r.LineWin < 1000 && r.Scatters < 3 && r.BonusSymbols < 3 && r.JackpotReels < 5));
+                Touch.Click("SpinBtn");
+                game.Until(() => game.Received("users.sign_in_game") > spins && Touch.Find("SpinBtn").GetComponent<Button>().interactable);
+                Touch.Click("GameHeader/LobbyBtn");
+                game.Until(() => Touch.Find("LobbyHeader") != null && SlotsEngine.Instance == null);
+                game.Wait(1);
+            }
+        }
+    }
+
     [Fact]
     public void WebHeadersInLobbyAndGame()
     {
