@@ -32,7 +32,8 @@ public sealed class Game : IDisposable
         Stopwatch clock = Stopwatch.StartNew();
         while (!shown())
         {
-            Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out");
+            if (clock.Elapsed.TotalSeconds >= 20)
+                Assert.Fail("timed out; showing " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name.EndsWith("(Clone)")).Select(t => t.name)));
             EngineHost.RunFrame();
             Thread.Sleep(1);
         }

@@ -145,9 +145,11 @@ public class SlotFeatureTests
             Assert.False(Touch.Find("Pirates(Clone)/SlotCamera") != null);
             Assert.Equal(1, game.Received("users.play-bonus-game"));
 
+            // The round's data, read before the pick sends for the next round's.
+            SlotBonus round = SlotBonus.Instance;
             Touch.Click("Choice_2");
-            Assert.Equal("+" + SlotBonus.Instance.Coins, Game.Text("Choice_2/Coins"));
-            Assert.Equal(SlotBonus.Instance.OtherCoins[2] > 0 ? "+" + SlotBonus.Instance.OtherCoins[2] : "Game\nOver", Game.Text("Choice_3/Coins"));
+            Assert.Equal("+" + round.Coins, Game.Text("Choice_2/Coins"));
+            Assert.Equal(round.OtherCoins[2] > 0 ? "+" + round.OtherCoins[2] : "Game\nOver", Game.Text("Choice_3/Coins"));
             Assert.False(Interactable("Choice_0"));
             game.Until(() => Game.Text("Choice_2/Coins") == "");
             Assert.Equal(2, game.Received("users.play-bonus-game"));
@@ -259,11 +261,12 @@ public class SlotFeatureTests
             ChicagoBonus bonus = UnityEngine.Object.FindObjectsOfType<ChicagoBonus>().Single();
 
             // WIN: the player's card beats the dealer's, which lies on another choice.
+            int coins = SlotBonus.Instance.Coins;
             Touch.Click("Choice_1");
             game.Until(() => Game.Text("Choice_1/Coins") != "");
             int dealer = Enumerable.Range(0, 5).Single(i => i != 1 && Card(bonus, i) >= 0);
             Assert.True(Card(bonus, 1) >= Card(bonus, dealer) + 4);
-            Assert.Contains(SlotBonus.Instance.Coins + "</color></b> coins.", Game.Text("Dialog_1/Text"));
+            Assert.Contains(coins + "</color></b> coins.", Game.Text("Dialog_1/Text"));
 
             // The next round deals again; LOSE: the dealer's card is higher, then the win popup.
             game.Until(() => Interactable("Choice_0") && Enumerable.Range(0, 5).All(i => Card(bonus, i) < 0));
@@ -290,8 +293,9 @@ public class SlotFeatureTests
                 && Game.Text("CreepyHalloweenBonus(Clone)/Dialog") == "Choose one of the holiday pumpkins and have a look what's inside.");
             Assert.True(Interactable("Pumpkin_2/ItemBtn"));
 
+            int coins = SlotBonus.Instance.Coins;
             Touch.Click("Pumpkin_2/ItemBtn");
-            Assert.Equal("+" + UtilsHelper.NumberWithSpaces(SlotBonus.Instance.Coins), Game.Text("Pumpkin_2/Coins"));
+            Assert.Equal("+" + UtilsHelper.NumberWithSpaces(coins), Game.Text("Pumpkin_2/Coins"));
             Assert.Equal("", Game.Text("Pumpkin_3/Coins"));
             game.Until(() => Game.Text("CreepyHalloweenBonus(Clone)/Dialog") == "Try again.");
             Assert.False(Interactable("Pumpkin_2/ItemBtn"));
