@@ -105,6 +105,8 @@ internal static class SlotViews
         engine.ColomnsCount = Reels;
         engine.RowsCount = Rows;
         engine.TilesInLine = Rows + 3;
+        // Reels of 200-point tiles: at the script's default speed a spin would take some 14 seconds.
+        engine.RotateSpeed = 4000f;
         engine.TilePrefab = _tile;
         engine.SpinAudioClips = new[] { V.Sound("Spin") };
         engine.Slots = V.Many<ScrollRect>("Reel", root, Reels);
