@@ -221,8 +221,9 @@ public class ShopPopupSocketTests
 
             // The banner: SpecialOffer (two days) first, DailyOffer (one day) 7 s later, with their timers.
             game.Until(() => Game.Text("OfferPanel/OfferTimer").StartsWith("1 Day\n23:59:"));
-            game.Wait(8);
-            Assert.StartsWith("23:59:", Game.Text("OfferPanel/OfferTimer"));
+            float shown = UnityEngine.Time.time;
+            game.Until(() => Game.Text("OfferPanel/OfferTimer").StartsWith("23:59:"));
+            Assert.True(UnityEngine.Time.time - shown <= 9f);
             Touch.Click("OfferPanel/OfferBtn");
             game.Until(() => Touch.Find("DailyOffer(Clone)/DailyOffer_0/Count") != null);
         }

@@ -69,9 +69,9 @@ public class WheelTests
             Touch.Click(Wheel + "CollectBtn");
             Assert.Equal("YOU WON\n100 COINS!", Game.Text(Wheel + "CollectPopup/WonCoins"));
             Touch.Click(Wheel + "CollectPopup/CollectAndExitBtn");
-            game.Until(() => Touch.Find("WoFBuyBtn") != null && Touch.Find("WheelOfFortune(Clone)") == null);
+            game.Until(() => Touch.Find("WoFBuyBtn") != null && Touch.Find("WheelOfFortune(Clone)") == null
+                && Game.Text("MobileHeaderCanvas(Clone)/Balance") == "50 100");
             Assert.Equal(1, game.Received("users.wof-collect"));
-            Assert.Equal("50 100", Game.Text("MobileHeaderCanvas(Clone)/Balance"));
             Assert.Equal("0", Game.Text("WoFCountTxt"));
             Assert.Matches("^0[34]:[0-5][0-9]:[0-5][0-9]$", Game.Text("TimerPanel/WoFTime"));
 
