@@ -33,7 +33,8 @@ public sealed class Game : IDisposable
         while (!shown())
         {
             if (clock.Elapsed.TotalSeconds >= 20)
-                Assert.Fail("timed out; showing " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name.EndsWith("(Clone)")).Select(t => t.name)));
+                Assert.Fail("timed out; showing " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name.EndsWith("(Clone)")).Select(t => t.name))
+                    + "; last requests " + string.Join(", ", Server.Requests.TakeLast(6).Select(r => r.Action + " " + r.Status)));
             EngineHost.RunFrame();
             Thread.Sleep(1);
         }
