@@ -58,6 +58,26 @@ public sealed class Game : IDisposable
         return UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.activeInHierarchy && t.name == name);
     }
 
+    // A returning device player of level 20 (every slot of that level open) with a million coins,
+    // stored before the start signs in.
+    public void Veteran(Action<GameServer.Player> setup = null)
+    {
+        GameServer.Player me = new GameServer.Player
+        {
+            UserId = SystemInfo.deviceUniqueIdentifier, Name = "Guest", Balance = 1000000, Level = 20,
+            Experience = GameServer.Server.LevelStart(20), Created = Server.Now, LastSeen = Server.Now,
+        };
+        if (setup != null) setup(me);
+        Server.WithState(s => s.Players[me.UserId] = me);
+    }
+
+    // The active lobby icon (mobile or web) of the game, or null.
+    public static T IconOf<T>(GameName name) where T : Icon
+    {
+        System.Reflection.FieldInfo game = typeof(Icon).GetField("_iconGameName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(i => (GameName)game.GetValue(i) == name);
+    }
+
     public int Received(string action)
     {
         return Server.RequestsOf(action).Length;

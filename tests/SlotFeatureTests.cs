@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -12,19 +11,11 @@ public class SlotFeatureTests
     private static Game Open(GameName name, Action<GameServer.Player> setup = null)
     {
         Game game = new Game();
-        GameServer.Player me = new GameServer.Player
-        {
-            UserId = SystemInfo.deviceUniqueIdentifier, Name = "Guest", Balance = 1000000, Level = 20,
-            Experience = GameServer.Server.LevelStart(20), Created = game.Server.Now, LastSeen = game.Server.Now,
-        };
-        if (setup != null) setup(me);
-        game.Server.WithState(s => s.Players[me.UserId] = me);
+        game.Veteran(setup);
         game.Until(() => Touch.Find("FBConnectPanel") != null);
         Touch.Click("HideFBPanelBtn");
         game.Until(() => Touch.Find("MobileHeaderCanvas(Clone)/Balance") != null && Game.Text("MobileHeaderCanvas(Clone)/Balance") == "1 000 000");
-        FieldInfo game_ = typeof(Icon).GetField("_iconGameName", BindingFlags.NonPublic | BindingFlags.Instance);
-        MobileIcon icon = UnityEngine.Object.FindObjectsOfType<MobileIcon>().First(i => (GameName)game_.GetValue(i) == name);
-        ExecuteEvents.Execute(icon.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        ExecuteEvents.Execute(Game.IconOf<MobileIcon>(name).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         game.Until(() => SlotsEngine.Instance != null && Game.Count("Tile_05") == 5 && Touch.Find("SpinBtn") != null);
         game.Wait(1);
         return game;
@@ -106,9 +97,7 @@ public class SlotFeatureTests
             game.Until(() => Touch.Find("RegistrationBonus(Clone)/Coins") != null && Game.Text("RegistrationBonus(Clone)/Coins") != "");
             Touch.Click("RegistrationBonus(Clone)/CollectBtn");
             game.Until(() => Game.Text("LobbyHeader/Balance") == "50 000");
-            FieldInfo name = typeof(Icon).GetField("_iconGameName", BindingFlags.NonPublic | BindingFlags.Instance);
-            WebIcon icon = UnityEngine.Object.FindObjectsOfType<WebIcon>().First(i => (GameName)name.GetValue(i) == GameName.Pirates);
-            ExecuteEvents.Execute(icon.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            ExecuteEvents.Execute(Game.IconOf<WebIcon>(GameName.Pirates).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             game.Until(() => SlotsEngine.Instance != null && Game.Count("Tile_05") == 5 && Touch.Find("ShowAutoSpinsBtn") != null);
             game.Wait(1);
 

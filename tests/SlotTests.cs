@@ -34,9 +34,7 @@ public class SlotTests
             game.Until(() => game.Received("users.update-data") > updates && MenuModel.Instance.OpenedSlots.Contains(name));
             game.Wait(0.5f);
         }
-        FieldInfo gameName = typeof(Icon).GetField("_iconGameName", BindingFlags.NonPublic | BindingFlags.Instance);
-        MobileIcon icon = UnityEngine.Object.FindObjectsOfType<MobileIcon>().First(i => (GameName)gameName.GetValue(i) == name);
-        ExecuteEvents.Execute(icon.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        ExecuteEvents.Execute(Game.IconOf<MobileIcon>(name).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         game.Until(() => SlotsEngine.Instance != null && Touch.Find("SlotLoading") == null && Touch.Find("SpinBtn") != null);
         game.Wait(1);
     }

@@ -98,20 +98,15 @@ public class WebTests
     {
         using (Game game = new Game(Scenes.WebStart))
         {
-            game.Server.WithState(s => s.Players[SystemInfo.deviceUniqueIdentifier] = new GameServer.Player
-            {
-                UserId = SystemInfo.deviceUniqueIdentifier, Name = "Guest", Balance = 1000000, Level = 20,
-                Experience = GameServer.Server.LevelStart(20), Created = game.Server.Now, LastSeen = game.Server.Now,
-            });
+            game.Veteran();
             game.Until(() => Touch.Find("LobbyHeader/Balance") != null && Game.Text("LobbyHeader/Balance") == "1 000 000");
-            System.Reflection.FieldInfo gameName = typeof(Icon).GetField("_iconGameName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             foreach (System.Type view in typeof(WebSlotInterface).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(WebSlotInterface))))
             {
                 GameName name = (GameName)System.Enum.Parse(typeof(GameName), view.Name.Replace("Interface", ""));
                 game.Until(() => Object.FindObjectsOfType<WebIcon>().Length > 0);
                 while (Touch.Find("LeftIconArrow").GetComponent<Button>().interactable) Touch.Click("LeftIconArrow");
                 WebIcon icon;
-                while ((icon = Object.FindObjectsOfType<WebIcon>().FirstOrDefault(i => (GameName)gameName.GetValue(i) == name)) == null)
+                while ((icon = Game.IconOf<WebIcon>(name)) == null)
                     Touch.Click("RightIconArrow");
                 ExecuteEvents.Execute(icon.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
                 game.Until(() => SlotInterface.Instance != null && SlotInterface.Instance.GetType() == view && Touch.Find("SpinBtn") != null);
