@@ -58,6 +58,9 @@ public class FacebookController : MonoBehaviour {
 
     public void LogOut()
     {
+        FB.LogOut();
+        SocialLoginModel.Email = null;
+        SocialLoginModel.Friends.Clear();
     }
 
     private void FBLogin()
@@ -210,7 +213,7 @@ public class FacebookController : MonoBehaviour {
                 }
             }
 
-            SocialLoginModel.Friends = SocialLoginModel.Friends.OrderBy(p => p.Value.Level).Reverse().ToDictionary(p => p.Key, p => p.Value);
+            SocialLoginModel.Friends = SocialLoginModel.Friends.OrderBy(p => int.Parse(p.Value.Level)).Reverse().ToDictionary(p => p.Key, p => p.Value);
         }
     }
 

@@ -93,8 +93,8 @@ public class WebSlotInterface : SlotInterface
     protected override void ButtonsInteractable(bool isInteractable)
     {
         base.ButtonsInteractable(isInteractable);
-        AddAutoSpinsBtn.interactable = isInteractable;
-        RemoveAutoSpinsBtn.interactable = isInteractable;
+        AddAutoSpinsBtn.interactable = isInteractable && _currentAutoSpinsCount < MaxAutoSpinsCount;
+        RemoveAutoSpinsBtn.interactable = isInteractable && _currentAutoSpinsCount > MinAutoSpinsCount;
         if (ShowAutoSpinsBtn)
             ShowAutoSpinsBtn.interactable = isInteractable;
         AutoSpinBtn.interactable = _isAutoSpins ? true : isInteractable;

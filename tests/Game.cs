@@ -16,12 +16,16 @@ using Xunit;
 public sealed class Game : IDisposable
 {
     public readonly GameServer.Server Server = new GameServer.Server("http://127.0.0.1:0", 1);
+    private readonly string _scene;
 
     public Game(string scene = Scenes.MobileStart)
     {
+        _scene = scene;
         Server.Start();
         Environment.SetEnvironmentVariable("SLOTS_SERVER", Server.Address);
         EngineHost.Reset();
+        // A first run signs in as a device (the login kind is a static that outlives the reset).
+        PlatformsHelper.SetPlatformLogin(MobilePlatformLogin.Android);
         Scenes.Register();
         SceneManager.LoadScene(scene);
     }
@@ -58,14 +62,14 @@ public sealed class Game : IDisposable
         return UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.activeInHierarchy && t.name == name);
     }
 
-    // A returning device player of level 20 (every slot of that level open) with a million coins,
-    // stored before the start signs in.
+    // A returning player of level 20 (every slot of that level open) with a million coins, stored
+    // before the start signs in: the device, or the Facebook stand-in's user in the web program.
     public void Veteran(Action<GameServer.Player> setup = null)
     {
         GameServer.Player me = new GameServer.Player
         {
-            UserId = SystemInfo.deviceUniqueIdentifier, Name = "Guest", Balance = 1000000, Level = 20,
-            Experience = GameServer.Server.LevelStart(20), Created = Server.Now, LastSeen = Server.Now,
+            UserId = _scene == Scenes.WebStart ? "10000000000001" : SystemInfo.deviceUniqueIdentifier, Name = "Guest", Balance = 1000000, Level = 20,
+            Experience = GameServer.Server.LevelStart(20), Created = Server.Now, LastSeen = Server.Now, FacebookRewarded = true,
         };
         if (setup != null) setup(me);
         Server.WithState(s => s.Players[me.UserId] = me);

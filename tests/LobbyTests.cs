@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -74,11 +75,19 @@ public class LobbyTests
                 game.Until(() => Names("FriendItem(Clone)/Level").Count(l => l == "1") == 2);
                 Assert.Equal(2, Names("FriendItem(Clone)/Picture").Length);
 
+                // Sign-out: the device joins without the Facebook profile, and the Facebook friends are gone.
                 Touch.Click("SettingsBtn");
                 Touch.Click("FacebookLogOutBtn");
                 game.Until(() => game.Received("users.join-to-game") == 3 && Touch.Find("FBConnectPanel") != null);
-                Assert.Equal("2", game.Server.RequestsOf("users.join-to-game")[2].Data["mobile_platform_login"].ToString());
+                join = game.Server.RequestsOf("users.join-to-game")[2].Data;
+                Assert.Equal("2", join["mobile_platform_login"].ToString());
+                Assert.Null(join["email"]);
                 Assert.Equal(MobilePlatformLogin.Android, PlatformsHelper.CurrentPlatformLogin);
+                Touch.Click("HideFBPanelBtn");
+                game.Until(() => Touch.Find("FBConnectPanel") == null && MainMenuController.Loaded);
+                game.Wait(1);
+                Assert.Empty(SocialLoginModel.Friends);
+                Assert.DoesNotContain("Alex Friend", Names("FriendItem(Clone)/Name"));
             }
             Environment.SetEnvironmentVariable("FACEBOOK_CANCEL", "1");
             using (Game game = new Game())
@@ -194,16 +203,27 @@ public class LobbyTests
     {
         using (Game game = new Game())
         {
+            // Ten players ahead in every tab: the player's own row comes eleventh.
+            DateTime now = game.Server.Now;
+            game.Server.WithState(s =>
+            {
+                for (int i = 0; i < 10; i++)
+                    s.Players["best" + i] = new GameServer.Player
+                    {
+                        UserId = "best" + i, Name = "Best " + i, Experience = 100000, DayExp = 100000, WeekExp = 100000, MonthExp = 100000,
+                        DayKey = now.ToString("yyyy-MM-dd"), WeekKey = ISOWeek.GetYear(now) + "-" + ISOWeek.GetWeekOfYear(now), MonthKey = now.ToString("yyyy-MM"),
+                    };
+            });
             DeviceLobby(game);
             Touch.Click(Menu + "LeaderBoardBtn");
             game.Until(() => Touch.Find("Leaderboard(Clone)") != null);
             Assert.Equal(1, game.Received("users.leader-board"));
             foreach (string tab in new[] { "Day", "Week", "Month", "Top" })
             {
-                Assert.Equal(SocialLoginModel.Name, Game.Text("Leaderboard(Clone)/" + tab + "/Row_0/Name"));
+                Assert.StartsWith("Best ", Game.Text("Leaderboard(Clone)/" + tab + "/Row_0/Name"));
                 Assert.Equal("1", Game.Text("Leaderboard(Clone)/" + tab + "/Row_0/Rank"));
-                Assert.Equal("", Game.Text("Leaderboard(Clone)/" + tab + "/Row_1/Name"));
-                Assert.Equal("2", Game.Text("Leaderboard(Clone)/" + tab + "/Row_1/Rank"));
+                Assert.Equal(SocialLoginModel.Name, Game.Text("Leaderboard(Clone)/" + tab + "/Row_10/Name"));
+                Assert.Equal("11", Game.Text("Leaderboard(Clone)/" + tab + "/Row_10/Rank"));
             }
         }
     }
@@ -228,6 +248,8 @@ public class LobbyTests
 
                 Touch.Click("ShowGiftsBtn");
                 game.Until(() => GiftFrom("Alex Friend") != null && GiftFrom("Maria Friend") != null);
+                Assert.Equal("BonusCoinsGift", GiftFrom("Alex Friend").GiftImage.sprite.name);
+                Assert.Equal("BonusSpinsGift", GiftFrom("Maria Friend").GiftImage.sprite.name);
                 Click(GiftFrom("Alex Friend").CollectBtn.gameObject);
                 game.Until(() => Game.Text(Balance) == "76 000" && GiftFrom("Alex Friend") == null);
                 Assert.Equal("1", Game.Text("ShowGiftsBtn/InboxCount"));
@@ -310,12 +332,12 @@ public class LobbyTests
                 Assert.Equal("9", SocialLoginModel.Friends[alex].Level);
                 Assert.Equal(60, SocialLoginModel.Friends[alex].TimeToSendGift);
                 game.Until(() => !Names("FriendItem(Clone)/Name").Contains("Maria Friend"));
-                Dictionary<string, int> levels = new Dictionary<string, int> { { alex, 2 }, { maria, 8 } };
+                Dictionary<string, int> levels = new Dictionary<string, int> { { alex, 10 }, { maria, 9 } };
                 FacebookController.Instance.UpdateFriends(levels, new Dictionary<string, int>());
                 Assert.Equal(0, SocialLoginModel.Friends[alex].TimeToSendGift);
                 game.Until(() => SocialLoginModel.Friends.ContainsKey(maria));
                 FacebookController.Instance.UpdateFriends(levels, new Dictionary<string, int>());
-                Assert.Equal(new[] { maria, alex }, SocialLoginModel.Friends.Keys.ToArray());
+                Assert.Equal(new[] { alex, maria }, SocialLoginModel.Friends.Keys.ToArray());
             }
         }
         finally

@@ -209,7 +209,8 @@ public class ShopPopupSocketTests
             // The market: the standard offer, then the special offer.
             Touch.Click("MarketBtn");
             Close(game, "StandardOffer");
-            game.Until(() => Touch.Find("SpecialOffer(Clone)/Timer") != null && Game.Text("SpecialOffer(Clone)/Timer").StartsWith("23:59:"));
+            game.Until(() => Touch.Find("SpecialOffer(Clone)/Time") != null && Game.Text("SpecialOffer(Clone)/Time").StartsWith("23:59:"));
+            Assert.Equal("1 Day", Game.Text("SpecialOffer(Clone)/Days"));
             Assert.Equal("800,000", Game.Text("SpecialOffer(Clone)/SpecialOffer_1/Count"));
             Close(game, "SpecialOffer");
 

@@ -96,7 +96,7 @@ public class SlotFeatureTests
         {
             game.Until(() => Touch.Find("RegistrationBonus(Clone)/Coins") != null && Game.Text("RegistrationBonus(Clone)/Coins") != "");
             Touch.Click("RegistrationBonus(Clone)/CollectBtn");
-            game.Until(() => Game.Text("LobbyHeader/Balance") == "50 000");
+            game.Until(() => Game.Text("LobbyHeader/Balance") == "75 000");
             ExecuteEvents.Execute(Game.IconOf<WebIcon>(GameName.Pirates).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             game.Until(() => SlotsEngine.Instance != null && Game.Count("Tile_05") == 5 && Touch.Find("ShowAutoSpinsBtn") != null);
             game.Wait(1);
@@ -110,9 +110,20 @@ public class SlotFeatureTests
             Assert.Equal("10", Game.Text("AutoSpinsCount"));
             Assert.False(Interactable("RemoveAutoSpinsBtn"));
 
+            // A plain spin closes the panel and keeps the floor; the pay table hides the panel's button.
+            Touch.Click("SpinBtn");
+            game.Until(() => Interactable("SpinBtn"));
+            Touch.Click("ShowPayTableBtn");
+            game.Wait(0.1f);
+            Assert.Null(Touch.Find("ShowAutoSpinsBtn"));
+            Touch.Click("BackToGameBtn");
+            Touch.Click("ShowAutoSpinsBtn");
+            Assert.Equal("10", Game.Text("AutoSpinsCount"));
+            Assert.False(Interactable("RemoveAutoSpinsBtn"));
+
             Touch.Click("AutoSpinBtn");
             Assert.Equal("STOP", AutoText());
-            game.Until(() => game.Received("users.sign_in_game") == 3);
+            game.Until(() => game.Received("users.sign_in_game") == 4);
             Assert.Equal("7", Game.Text("AutoSpinsCount"));
             Touch.Click("AutoSpinBtn");
             game.Until(() => Interactable("SpinBtn"));

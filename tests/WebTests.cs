@@ -14,7 +14,7 @@ public class WebTests
         Game game = new Game(Scenes.WebStart);
         game.Until(() => Touch.Find("RegistrationBonus(Clone)/Coins") != null && Game.Text("RegistrationBonus(Clone)/Coins") != "");
         Touch.Click("RegistrationBonus(Clone)/CollectBtn");
-        game.Until(() => Game.Text("LobbyHeader/Balance") == "50 000");
+        game.Until(() => Game.Text("LobbyHeader/Balance") == "75 000");
         return game;
     }
 
@@ -45,7 +45,7 @@ public class WebTests
             // Daily bonus: a step taken, the countdown, the wheel ready.
             Assert.Equal("TAKE YOUR BONUS", Game.Text("DailyBonusText"));
             Touch.Click("DailyBonusBtn");
-            game.Until(() => Game.Text("LobbyHeader/Balance") == "52 000");
+            game.Until(() => Game.Text("LobbyHeader/Balance") == "77 000");
             Assert.Null(Touch.Find("DailyBonusStep_4"));
             Assert.StartsWith("+1 COIN IN 23:59:", Game.Text("DailyBonusText"));
             Assert.Equal("4000$", Game.Text("DailyBonusCoins"));
@@ -75,8 +75,23 @@ public class WebTests
             Assert.Equal(0f, comingSoon.color.a);
 
             // Friends and gifts panels, full screen, the header offers.
+            // The Facebook stand-in's friends with their levels, and the invite through it.
             Touch.Click("ShowFriendsBtn");
             Assert.NotNull(Touch.Find("FriendsPanel/Mask/FriendsPanel/CloseBtn"));
+            game.Until(() => Game.Count("FriendItem(Clone)") == 2 && Game.Text("FriendItem(Clone)/Level") == "1");
+            System.IO.StringWriter log = new System.IO.StringWriter();
+            System.IO.TextWriter console = System.Console.Error;
+            System.Console.SetError(log);
+            try
+            {
+                Touch.Click("InviteFriendFacebook");
+                game.Until(() => log.ToString().Contains("Invite callback"));
+            }
+            finally
+            {
+                System.Console.SetError(console);
+            }
+            Assert.Contains("10000000000002", log.ToString());
             Touch.Click("ShowGiftsBtn");
             game.Until(() => Touch.Find("GiftsPanel") != null);
             Touch.Click("FullScreenTgl");
@@ -141,10 +156,10 @@ public class WebTests
             game.Until(() => Touch.Find("GameHeader/LobbyBtn") != null && SlotInterface.Instance != null);
             Assert.Null(Touch.Find("LobbyHeader"));
             game.Wait(2);
-            Assert.Matches(@"^\d\d:\d\d:\d\d$", Game.Text("SpecialOfferTimer/Timer"));
+            Assert.Matches(@"^(2 Days 00:00:00|1 Day 23:59:\d\d)$", Game.Text("SpecialOfferTimer/Days") + " " + Game.Text("SpecialOfferTimer/Time"));
             game.Wait(10);
             Assert.Null(Touch.Find("SpecialOfferTimer"));
-            Assert.Matches(@"^\d\d:\d\d:\d\d$", Game.Text("DailyOfferTimer/Timer"));
+            Assert.Matches(@"^\d\d:\d\d:\d\d$", Game.Text("DailyOfferTimer/Time"));
             Touch.Click("SpinBtn");
             Assert.True(Touch.Find("GameHeader/PigCoinsAnim").GetComponent<Animator>().GetBool("Play"));
             game.Until(() => game.Received("users.sign_in_game") == 1);

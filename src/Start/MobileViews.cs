@@ -32,7 +32,11 @@ internal static class MobileViews
             V.Fill(item.gameObject);
             V.Off(item.Picture);
         });
-        Gift = V.Prefab<GiftItem>("GiftItem", item => { });
+        Gift = V.Prefab<GiftItem>("GiftItem", item =>
+        {
+            item.BonusCoinsGift = Resources.Load<Sprite>("Gifts/BonusCoinsGift");
+            item.BonusSpinsGift = Resources.Load<Sprite>("Gifts/BonusSpinsGift");
+        });
         GiftFriend = V.Prefab<GiftFriendItem>("GiftFriendItem", item =>
         {
             item.gameObject.AddComponent<UIToggle>();

@@ -88,11 +88,13 @@ internal static class PopupViews
         go.AddComponent<OffersHolder>().Offers = offers;
     }
 
-    // An offer whose time left the socket sends (the popup's timer).
+    // An offer whose time left the socket sends (the popup's timer, with its days and time fields).
     private static void TimedOffer(GameObject go, PopupName popup, OfferName offer, int count)
     {
         Offers(go, Offer(offer, count, go));
-        go.AddComponent<TimerController>().Name = popup;
+        TimerController timer = go.AddComponent<TimerController>();
+        timer.Name = popup;
+        timer.TimeOnly = false;
     }
 
     private static void BuildStandardOffer(GameObject go)
@@ -112,7 +114,7 @@ internal static class PopupViews
         {
             LeaderboardPartHolder holder = V.Add<LeaderboardPartHolder>(tab.ToString(), go);
             holder.Tab = tab;
-            holder.Parts = V.Many<LeaderboardPart>("Row", holder, 10);
+            holder.Parts = V.Many<LeaderboardPart>("Row", holder, 11);
             holder.TabBtn = V.Add<Button>(tab + "Tab", go);
         }
     }

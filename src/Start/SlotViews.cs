@@ -126,7 +126,12 @@ internal static class SlotViews
         engine.PayTablePanel = table.gameObject;
         table.PayTablePanel = table.gameObject;
         table.Pages = Blanks("Page", table, 3);
-        if (web) Interface((SlotInterface)V.Go("Interface", root).AddComponent(Type.GetType(game + "Interface") ?? typeof(WebSlotInterface)));
+        if (web)
+        {
+            SlotInterface view = (SlotInterface)V.Go("Interface", root).AddComponent(Type.GetType(game + "Interface") ?? typeof(WebSlotInterface));
+            Interface(view);
+            table.Interface = view.gameObject;
+        }
         V.Fill(root);
 
         V.Clips(engine.BigWinCoins.gameObject.AddComponent<Animation>(), "ShowWinLable", "HideWinLable");

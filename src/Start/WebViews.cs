@@ -35,6 +35,8 @@ internal static class WebViews
 
     public static void BuildStartPoint()
     {
+        // The web program is the Facebook build: it signs in through Facebook.
+        PlatformsHelper.SetPlatformLogin(MobilePlatformLogin.Facebook);
         // The web program's slots carry the game's own interface.
         SlotViews.RegisterSlots(true);
         GameObject root = V.Go(Scenes.WebStart);
@@ -64,6 +66,7 @@ internal static class WebViews
             item.gameObject.AddComponent<Tooltip>();
             item.Timer = item.gameObject.AddComponent<TimerController>();
             item.Timer.Name = Timed[i];
+            item.Timer.TimeOnly = false;
             game.Timers[i] = item;
         }
         V.Fill(root);
