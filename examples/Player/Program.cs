@@ -1,8 +1,8 @@
 /*
- * The Unity player's part: starts the game server stand-in on SLOTS_SERVER, registers the
- * project's scenes and views, loads the start scene named on the command line (MobileStartPoint
- * by default, WebStartPoint for the web program), runs frames paced to the clock and reads typed
- * lines standing in for the touch screen (see Touch).
+ * The Unity player's part: starts the game server stand-in on SLOTS_SERVER with README's settings,
+ * registers the project's scenes and views, loads the start scene named on the command line
+ * (MobileStartPoint by default, WebStartPoint for the web program), runs frames paced to the clock
+ * and reads typed lines standing in for the touch screen (see Touch).
  */
 using System;
 using System.Collections.Concurrent;
@@ -16,7 +16,9 @@ public static class Program
     public static int Main(string[] args)
     {
         GameServer.Server server = new GameServer.Server();
+        server.ReadSettings();
         server.Start();
+        Touch.Server = server;
 
         BlockingCollection<string> lines = new BlockingCollection<string>();
         new Thread(() =>

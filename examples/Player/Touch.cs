@@ -1,7 +1,8 @@
 /*
  * The touch screen and the renderer of the Player: finds active objects by name or path (A/B),
- * clicks, types, hovers and leaves them, delivers an opened notification, and prints the screen
- * (each active object's path, picture and text). Tests drive the program through the same lines.
+ * clicks, types, hovers and leaves them, delivers an opened notification, moves the server
+ * stand-in's clock on, and prints the screen (each active object's path, picture and text). Tests
+ * drive the program through the same lines.
  */
 using System;
 using System.Collections.Generic;
@@ -16,6 +17,9 @@ using UnityEngine.UI;
 
 public static class Touch
 {
+    // The server stand-in the clock line moves on (the Player's).
+    public static GameServer.Server Server;
+
     // Runs one typed line; returns the seconds to wait (wait), -1 for quit, else 0.
     public static float Run(string line, Action<string> print)
     {
@@ -37,9 +41,10 @@ public static class Touch
                     .Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
                 FirebaseMessaging.Deliver(data);
                 break;
+            case "clock": Server.TimeOffset += TimeSpan.FromHours(double.Parse(arg, CultureInfo.InvariantCulture)); break;
             case "screen": print(Screen()); break;
             case "quit": return -1;
-            default: print("? click NAME | type NAME TEXT | hover NAME | leave NAME | wait SECONDS | push KEY=VALUE … | screen | quit"); break;
+            default: print("? click NAME | type NAME TEXT | hover NAME | leave NAME | wait SECONDS | push KEY=VALUE … | clock HOURS | screen | quit"); break;
         }
         return 0;
     }

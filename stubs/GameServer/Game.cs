@@ -58,8 +58,9 @@ namespace GameServer
         };
         public List<Preorder> Preorders { get; } = new List<Preorder>();
         public bool Sale { get; set; }
+        /// <summary>The coins a new player starts with.</summary>
+        public int NewPlayerCoins { get; set; } = StartCoins;
 
-        private bool _jackpotsChanged;
         private int _ids;
 
         private Dictionary<string, object> Dispatch(string action, JsonData d)
@@ -191,7 +192,7 @@ namespace GameServer
                 }
                 else
                 {
-                    p = new Player { UserId = userId, Balance = StartCoins, Created = Now, LastSeen = Now, Name = "Guest" };
+                    p = new Player { UserId = userId, Balance = NewPlayerCoins, Created = Now, LastSeen = Now, Name = "Guest" };
                     Players[userId] = p;
                     isNew = true;
                 }
@@ -228,12 +229,12 @@ namespace GameServer
             return Ok("token", token, "balance", p.Balance, "level", p.Level,
                 "current_level_start_exp", LevelStart(p.Level), "experience", p.Experience,
                 "next_level_exp", LevelStart(p.Level + 1), "level_up_bonus", LevelUpBonus * (p.Level + 1),
-                "coupon_coins", coupon, "start_coins", isNew ? StartCoins : 0, "welcome_back_bonus", popups.Contains(22) ? WelcomeBackCoins : 0,
+                "coupon_coins", coupon, "start_coins", isNew ? NewPlayerCoins : 0, "welcome_back_bonus", popups.Contains(22) ? WelcomeBackCoins : 0,
                 "nomoremoney", NoMoreMoneyCoins, "wof_count", p.WheelCount, "time_to_wof", TimeToWheel(p),
                 "ban", p.Banned ? 1 : 0, "send_analitics_actions", AnalyticActions,
                 "slots_order", SlotConfig.Order, "jackpot_games", JackpotGames, "opened_slots", OpenedSlots(p),
                 "coming_soon_slots", SlotConfig.ComingSoon, "start_show_popups", popups,
-                "rewarded_coins_for_login_to_fb", FacebookLoginCoins, "ads_priority", new[] { 1, 2, 3, 4, 5 },
+                "rewarded_coins_for_login_to_fb", p.FacebookRewarded ? 0 : FacebookLoginCoins, "ads_priority", new[] { 1, 2, 3, 4, 5 },
                 "new_slots", new[] { 20, 18 }, "bonus_game", new[] { 1, 3, 5, 11, 16, 20 },
                 "feature_slots", new[] { 2, 8, 9, 10, 12, 15 }, "debug_mode", false,
                 "slots_levels", SlotConfig.Levels.ToDictionary(l => l.Key.ToString(), l => l.Value),
@@ -549,7 +550,6 @@ namespace GameServer
                 p.PiggyBank += total / 20;
                 if (g.Jackpot) Jackpots[g.Id] += total / 50;
                 Jackpots[WheelGame] += total / 100;
-                _jackpotsChanged = true;
 
                 bool perkBonus = false;
                 for (int i = 0; i < perks.Length; i++)
@@ -616,7 +616,7 @@ namespace GameServer
                 r["data"] = cells;
             }
             if (miniGame) r["MiniGame"] = new Dictionary<string, object>();
-            if (paid && res.Lines.Count > 0)
+            if (paid)
             {
                 r["win_lines"] = res.Lines.Select(l => l.Rows).ToList();
                 r["win_elements_count"] = res.Lines.Select(l => l.Counted).ToList();
@@ -635,7 +635,6 @@ namespace GameServer
             foreach (var s in _sockets.ToList()) Send(s, message);
             // The winner's jackpot restarts at once, told right after the winner (a wheel still turning counts up).
             foreach (var s in _sockets.ToList()) Send(s, JackpotsMessage());
-            _jackpotsChanged = true;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for the game's server, as a program: `dotnet run --project stubs/GameServer` listens on
-// 127.0.0.1 at the port of SLOTS_SERVER (default http://127.0.0.1:5080) until SIGINT or SIGTERM.
+// 127.0.0.1 at the port of SLOTS_SERVER (default http://127.0.0.1:5080), with README's settings, until
+// SIGINT or SIGTERM.
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -11,6 +12,7 @@ namespace GameServer
         public static int Main(string[] args)
         {
             var server = new Server(args.Length > 0 ? args[0] : null);
+            server.ReadSettings();
             server.Start();
             Console.WriteLine("Game server stand-in listening on " + server.Address);
 

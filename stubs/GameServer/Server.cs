@@ -41,7 +41,6 @@ namespace GameServer
         private WebApplication _app;
         private Timer _timer;
         private readonly List<SocketClient> _sockets = new List<SocketClient>();
-        private string _jackpotsSent;
         private readonly List<ReceivedRequest> _requests = new List<ReceivedRequest>();
         private readonly List<string> _downloads = new List<string>();
         private readonly List<string> _socketMessages = new List<string>();
@@ -61,7 +60,7 @@ namespace GameServer
         /// <summary>The address the server answers on, e.g. http://127.0.0.1:5080 (known after Start).</summary>
         public string Address { get; private set; }
 
-        /// <summary>Added to the clock, so tests can move time on (timers, daily bonus, wheel, offers).</summary>
+        /// <summary>Added to the clock, so tests and the Player's clock line can move time on (timers, daily bonus, wheel, offers).</summary>
         public TimeSpan TimeOffset { get; set; }
 
         public DateTime Now { get { return DateTime.UtcNow + TimeOffset; } }
@@ -167,6 +166,19 @@ namespace GameServer
 
         /// <summary>A join whose build_version is below this is answered 102 (update application).</summary>
         public string MinBuildVersion { get; set; } = "0";
+
+        /// <summary>The programs' settings (README): SLOTS_START_COINS, SLOTS_MIN_BUILD, SLOTS_ANALYTICS
+        /// (action numbers, comma-separated) and SLOTS_SALE=1; an unset one keeps its default.</summary>
+        public void ReadSettings()
+        {
+            string coins = Environment.GetEnvironmentVariable("SLOTS_START_COINS");
+            string build = Environment.GetEnvironmentVariable("SLOTS_MIN_BUILD");
+            string actions = Environment.GetEnvironmentVariable("SLOTS_ANALYTICS");
+            if (!string.IsNullOrEmpty(coins)) NewPlayerCoins = int.Parse(coins);
+            if (!string.IsNullOrEmpty(build)) MinBuildVersion = build;
+            if (actions != null) AnalyticActions = actions.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+            Sale = Environment.GetEnvironmentVariable("SLOTS_SALE") == "1";
+        }
 
         /// <summary>Runs a body with the state locked, e.g. to read or change Players.</summary>
         public T WithState<T>(Func<Server, T> body)
@@ -393,21 +405,14 @@ namespace GameServer
             return _sockets.Where(s => s.Player == p).ToList();
         }
 
-        /// <summary>One second of the socket's clock: popup timers to each player, jackpots when changed
-        /// (by a spin, a win, or a test changing Jackpots).</summary>
+        /// <summary>One second of the socket's clock: popup timers to each player, the jackpots to every socket.</summary>
         public void Tick()
         {
             lock (_sync)
             {
                 foreach (var s in _sockets.Where(s => s.Player != null).ToList())
                     SendTimers(s);
-                string jackpots = JsonMapper.ToJson(JackpotsMessage());
-                if (_jackpotsChanged || jackpots != _jackpotsSent)
-                {
-                    _jackpotsChanged = false;
-                    _jackpotsSent = jackpots;
-                    foreach (var s in _sockets.ToList()) Send(s, JackpotsMessage());
-                }
+                foreach (var s in _sockets.ToList()) Send(s, JackpotsMessage());
             }
         }
         #endregion
