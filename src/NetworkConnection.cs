@@ -310,11 +310,12 @@ public class NetworkConnection : MonoBehaviour
     #endregion
 
     #region Updates
+    // Update data is asked for once the products are in, as their answer clears the popups list
+    // and would drop the popups that update data queues.
     public void UpdatePopupsData()
     {
-        GetProducts();
+        GetProducts(() => GetUpdatedData());
         GetAdds();
-        GetUpdatedData();
     }
 
     public void SendLeaderboard()
@@ -333,7 +334,7 @@ public class NetworkConnection : MonoBehaviour
         }));
     }
 
-    public void GetProducts()
+    public void GetProducts(System.Action then = null)
     {
         StartCoroutine(SendRequest("users.payment-products", new Query.ProductsData(), (json) =>
         {
@@ -372,6 +373,9 @@ public class NetworkConnection : MonoBehaviour
 
             if (_requests.ContainsKey(Requests.Products))
                  _requests.Remove(Requests.Products);
+
+            if (then != null)
+                then();
         }));
     }
 

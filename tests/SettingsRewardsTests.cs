@@ -90,7 +90,7 @@ public class SettingsRewardsTests
             Tap(game, "RateUs(Clone)/Star_2");
             Assert.Equal(1f, Touch.Find("RateUs(Clone)/Star_2").GetComponent<Image>().color.a);
             Touch.Click("RateUs(Clone)/RateUsBtn");
-            game.Until(() => Touch.Find("ContactUs(Clone)/FeedbackPanel/SendBtn") != null);
+            game.Until(() => Touch.Find("ContactUs(Clone)/FeedbackPanel/SendBtn") != null && game.Received("users.rateus-mark") == 1);
             Assert.Contains("\"mark\":3", game.Server.RequestsOf("users.rateus-mark")[0].Json);
             Tap(game, "ContactUs(Clone)/CloseBtn");
             game.Until(() => Touch.Find("ContactUs(Clone)") == null);
@@ -246,6 +246,7 @@ public class SettingsRewardsTests
             EnterLobby(game);
             Touch.Click(Header + "BuyBtn");
             Touch.Click(Header + "VipBtn");
+            game.Until(() => game.Received("users.analytics") > 0);
             game.Wait(1);
             var sent = game.Server.RequestsOf("users.analytics");
             Assert.Single(sent);
