@@ -82,6 +82,24 @@ public sealed class Game : IDisposable
         return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(i => (GameName)game.GetValue(i) == name);
     }
 
+    // The game's log (stderr) while act runs and until the log holds until.
+    public string Logged(Action act, string until)
+    {
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.IO.TextWriter console = Console.Error;
+        Console.SetError(log);
+        try
+        {
+            act();
+            Until(() => log.ToString().Contains(until));
+        }
+        finally
+        {
+            Console.SetError(console);
+        }
+        return log.ToString();
+    }
+
     public int Received(string action)
     {
         return Server.RequestsOf(action).Length;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -311,19 +310,7 @@ public class LobbyTests
                 Assert.Equal(3, Names("FriendItem(Clone)/Name").Count(n => n == ""));
                 Assert.Equal("Maria Friend", SocialLoginModel.Friends.Values.First().Name);
 
-                StringWriter log = new StringWriter();
-                TextWriter console = Console.Error;
-                Console.SetError(log);
-                try
-                {
-                    Touch.Click("FacebookInviteBtn");
-                    game.Until(() => log.ToString().Contains("Invite callback"));
-                }
-                finally
-                {
-                    Console.SetError(console);
-                }
-                Assert.Contains("10000000000002", log.ToString());
+                Assert.Contains("10000000000002", game.Logged(() => Touch.Click("FacebookInviteBtn"), "Invite callback"));
 
                 // UpdateFriends drops friends the server no longer lists, updates the others and orders them by level.
                 const string alex = "10000000000002", maria = "10000000000003";

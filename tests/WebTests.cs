@@ -79,19 +79,7 @@ public class WebTests
             Touch.Click("ShowFriendsBtn");
             Assert.NotNull(Touch.Find("FriendsPanel/Mask/FriendsPanel/CloseBtn"));
             game.Until(() => Game.Count("FriendItem(Clone)") == 2 && Game.Text("FriendItem(Clone)/Level") == "1");
-            System.IO.StringWriter log = new System.IO.StringWriter();
-            System.IO.TextWriter console = System.Console.Error;
-            System.Console.SetError(log);
-            try
-            {
-                Touch.Click("InviteFriendFacebook");
-                game.Until(() => log.ToString().Contains("Invite callback"));
-            }
-            finally
-            {
-                System.Console.SetError(console);
-            }
-            Assert.Contains("10000000000002", log.ToString());
+            Assert.Contains("10000000000002", game.Logged(() => Touch.Click("InviteFriendFacebook"), "Invite callback"));
             Touch.Click("ShowGiftsBtn");
             game.Until(() => Touch.Find("GiftsPanel") != null);
             Touch.Click("FullScreenTgl");
