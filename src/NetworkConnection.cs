@@ -679,7 +679,7 @@ public class NetworkConnection : MonoBehaviour
         {
            yield return www;
            DebugLogs.DebuggerLineAdd(string.Format("RECEIVE: {0}: {1}; Error: {2}", action, www.text, www.error), true, true, !string.IsNullOrEmpty(www.error));
-           JsonData data = JsonMapper.ToObject(www.text);
+           JsonData data = string.IsNullOrEmpty(www.error) ? JsonMapper.ToObject(www.text) : null;
            if (!CheckResponse(www, decryptKey, ref data)) yield break;
            if (callback != null) callback(data);
         }

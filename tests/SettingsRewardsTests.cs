@@ -265,6 +265,12 @@ public class SettingsRewardsTests
             Tap(game, "ReloadBtn");
             game.Until(() => game.Received("users.join-to-game") == 2 && Touch.Find("HideFBPanelBtn") != null);
 
+            // An error page instead of an answer shows the same panel.
+            game.Server.HttpError = 502;
+            Touch.Click("MobileMainMenu/LeaderBoardBtn");
+            Tap(game, "ReloadBtn");
+            game.Until(() => game.Received("users.join-to-game") == 3 && Touch.Find("HideFBPanelBtn") != null);
+
             // A build older than the server takes: the update panel.
             game.Server.MinBuildVersion = "99";
             Restart();
