@@ -200,6 +200,11 @@ public class PopupsController : MonoBehaviour {
             } else {
                 yield return new WaitWhile(() => _loadingManifest);
             }
+            if (_bundleManifest == null) {
+                _downloadingPopup.Remove(name);
+                _loadingRoutines.Remove(name);
+                yield break;
+            }
         }
 
         using (WWW loadAsset = WWW.LoadFromCacheOrDownload(url, _bundleManifest.GetAssetBundleHash(popupName))) {
@@ -208,6 +213,8 @@ public class PopupsController : MonoBehaviour {
             if (!string.IsNullOrEmpty(loadAsset.error)) {
                 ShowLostConnection();
                 DebugLogs.DebuggerLineAdd(string.Format("Popup {0} EROR: {1}", name, loadAsset.error), false, true, true);
+                _downloadingPopup.Remove(name);
+                _loadingRoutines.Remove(name);
                 yield break;
             }
 
@@ -223,6 +230,12 @@ public class PopupsController : MonoBehaviour {
         _loadingManifest = true;
         using (WWW www = new WWW(MenuModel.Instance.PopupsManifestUrl.Replace(".manifest", string.Empty))) {
             yield return www;
+
+            if (!string.IsNullOrEmpty(www.error)) {
+                ShowLostConnection();
+                _loadingManifest = false;
+                yield break;
+            }
 
             _bundleManifest = www.assetBundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
 

@@ -259,17 +259,30 @@ public class SettingsRewardsTests
     {
         using (Game game = new Game())
         {
+            // The popups' manifest fails to download: the lost-connection panel, and the popups still come.
+            game.Server.FailNext = "/Popups/Popups";
             EnterLobby(game);
-            game.Server.ForceStatus(101);
+            // A popup fails to download: the panel, and asked for again, it downloads.
+            Transform holder = PopupsController.Instance.PopupsHolder.transform;
+            int shown = holder.childCount;
+            game.Server.FailNext = "/Popups/leaderboard";
             Touch.Click("MobileMainMenu/LeaderBoardBtn");
+            game.Until(() => holder.childCount == shown + 1);
+            Touch.Click("MobileMainMenu/LeaderBoardBtn");
+            Shown(game, "Leaderboard(Clone)");
             Tap(game, "ReloadBtn");
             game.Until(() => game.Received("users.join-to-game") == 2 && Touch.Find("HideFBPanelBtn") != null);
 
-            // An error page instead of an answer shows the same panel.
-            game.Server.HttpError = 502;
+            game.Server.ForceStatus(101);
             Touch.Click("MobileMainMenu/LeaderBoardBtn");
             Tap(game, "ReloadBtn");
             game.Until(() => game.Received("users.join-to-game") == 3 && Touch.Find("HideFBPanelBtn") != null);
+
+            // An error page instead of an answer shows the same panel.
+            game.Server.FailNext = "/api";
+            Touch.Click("MobileMainMenu/LeaderBoardBtn");
+            Tap(game, "ReloadBtn");
+            game.Until(() => game.Received("users.join-to-game") == 4 && Touch.Find("HideFBPanelBtn") != null);
 
             // A build older than the server takes: the update panel.
             game.Server.MinBuildVersion = "99";

@@ -150,8 +150,9 @@ namespace GameServer
             lock (_sync) _forcedStatus.Enqueue(new KeyValuePair<string, int>(action, status));
         }
 
-        /// <summary>The next API request is answered with this HTTP status and an HTML page, as a failing proxy would.</summary>
-        public int HttpError { get; set; }
+        /// <summary>The next request whose path ends with this (e.g. "/api", "/Popups/Popups") is answered
+        /// 502 with an HTML page, as a failing proxy would.</summary>
+        public string FailNext { get; set; }
 
         /// <summary>The next reply to this action carries a wrong fingerprint (a tampered reply).</summary>
         public string BadFingerPrint { get; set; }
@@ -205,18 +206,22 @@ namespace GameServer
             }
 
             string path = ctx.Request.Path.HasValue ? ctx.Request.Path.Value : "/";
+            bool fail;
+            lock (_sync)
+            {
+                fail = FailNext != null && path.TrimEnd('/').EndsWith(FailNext, StringComparison.OrdinalIgnoreCase);
+                if (fail) FailNext = null;
+            }
+            if (fail)
+            {
+                await WriteAsync(ctx, 502, "text/html", Encoding.UTF8.GetBytes("<html><body><h1>502 Bad Gateway</h1></body></html>"));
+                return;
+            }
             if (HttpMethods.IsPost(ctx.Request.Method) && path.TrimEnd('/').EndsWith("/api", StringComparison.OrdinalIgnoreCase))
             {
                 string body;
                 using (var reader = new System.IO.StreamReader(ctx.Request.Body, Encoding.UTF8))
                     body = await reader.ReadToEndAsync();
-                int error;
-                lock (_sync) { error = HttpError; HttpError = 0; }
-                if (error != 0)
-                {
-                    await WriteAsync(ctx, error, "text/html", Encoding.UTF8.GetBytes("<html><body><h1>" + error + " Bad Gateway</h1></body></html>"));
-                    return;
-                }
                 await WriteAsync(ctx, 200, "application/json", Encoding.UTF8.GetBytes(HandleApi(ParseForm(body))));
                 return;
             }
