@@ -264,7 +264,7 @@ public class GiftsHolder : MonoBehaviour
     private void UpdateGifts()
     {
         // The first pass adds views for gift ids the model has that are not yet shown. The second
-        // pass drops entries whose ids the model no longer holds.
+        // pass drops the views and entries whose ids the model no longer holds.
         foreach (SocialLoginModel.FacebookGift gift in SocialLoginModel.Gifts.Values)
         {
             if (!_gifts.ContainsKey(gift.GiftId))
@@ -284,6 +284,7 @@ public class GiftsHolder : MonoBehaviour
         {
             if (!SocialLoginModel.Gifts.ContainsKey(id))
             {
+                Destroy(_gifts[id].gameObject);
                 _gifts.Remove(id);
             }
         }

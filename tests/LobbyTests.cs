@@ -253,6 +253,12 @@ public class LobbyTests
                 game.Until(() => Game.Text(Balance) == "76 000" && GiftFrom("Alex Friend") == null);
                 Assert.Equal("1", Game.Text("ShowGiftsBtn/InboxCount"));
 
+                // A reload drops the views of gifts the server no longer holds.
+                string kept = SocialLoginModel.Gifts.Keys.Single();
+                game.Server.WithState(s => { s.Gifts["10000000000001"].Clear(); s.GiveGift("10000000000001", "10000000000003", 2); });
+                game.Until(() => SocialLoginModel.Gifts.Count == 1 && !SocialLoginModel.Gifts.ContainsKey(kept));
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<GiftItem>());
+
                 // Send: coins to the selected friends; none selected sends nothing; sent ones wait for their timers.
                 Touch.Click("ShowSendTab");
                 Touch.Click("FreeCoinsBtn");
