@@ -34,6 +34,11 @@ public class Tooltip : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     }
     public void Show(float time)
     {
+        if (_onExitCoroutine != null)
+        {
+            StopCoroutine(_onExitCoroutine);
+            _onExitCoroutine = null;
+        }
         Mask.SetActive(true);
         Panel.DOLocalMoveY(0, time);
         if (_onHoverMusic)

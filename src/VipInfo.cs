@@ -16,7 +16,7 @@ public class VipInfo : MonoBehaviour
         else
             BuyBtn.SetActive(true);
     }
-    private void OnDestroy()
+    private void OnDisable()
     {
         SocketController.UpdateTimers -= ShowX2Info;
     }

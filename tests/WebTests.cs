@@ -134,6 +134,15 @@ public class WebTests
             Send(true, ExecuteEvents.pointerEnterHandler);
             Assert.StartsWith("Need Level ", Game.Text("WebIcon(Clone)/TooltipMask/TooltipPanel/LockText"));
 
+            // The level tooltip stays while the pointer comes back within its hide delay.
+            Tooltip level = Touch.Find("LobbyHeader/LevelTooltip").GetComponent<Tooltip>();
+            level.OnPointerEnter(null);
+            level.OnPointerExit(null);
+            game.Wait(1);
+            level.OnPointerEnter(null);
+            game.Wait(4);
+            Assert.True(level.Mask.activeSelf);
+
             // VIP x2 time from the socket shows in the lobby header.
             game.Server.WithState(s => s.Sessions.Values.First().VipX2Until = s.Now.AddDays(1).AddSeconds(30));
             game.Until(() => Touch.Find("LobbyHeader/X2Panel/X2TimeText") != null);
