@@ -201,8 +201,6 @@ public class PopupsController : MonoBehaviour {
                 yield return new WaitWhile(() => _loadingManifest);
             }
             if (_bundleManifest == null) {
-                _downloadingPopup.Remove(name);
-                _loadingRoutines.Remove(name);
                 yield break;
             }
         }
@@ -213,8 +211,6 @@ public class PopupsController : MonoBehaviour {
             if (!string.IsNullOrEmpty(loadAsset.error)) {
                 ShowLostConnection();
                 DebugLogs.DebuggerLineAdd(string.Format("Popup {0} EROR: {1}", name, loadAsset.error), false, true, true);
-                _downloadingPopup.Remove(name);
-                _loadingRoutines.Remove(name);
                 yield break;
             }
 

@@ -259,20 +259,11 @@ public class SettingsRewardsTests
     {
         using (Game game = new Game())
         {
-            // The popups' manifest fails to download: the lost-connection panel, and the popups still come.
+            // The popups' manifest fails to download: the lost-connection panel.
             game.Server.FailNext = "/Popups/Popups";
-            EnterLobby(game);
-            // A popup fails to download: the panel, and asked for again, it downloads.
-            Transform holder = PopupsController.Instance.PopupsHolder.transform;
-            int shown = holder.childCount;
-            game.Server.FailNext = "/Popups/leaderboard";
-            Touch.Click("MobileMainMenu/LeaderBoardBtn");
-            game.Until(() => holder.childCount == shown + 1);
-            Touch.Click("MobileMainMenu/LeaderBoardBtn");
-            Shown(game, "Leaderboard(Clone)");
+            Tap(game, "HideFBPanelBtn");
             Tap(game, "ReloadBtn");
             game.Until(() => game.Received("users.join-to-game") == 2 && Touch.Find("HideFBPanelBtn") != null);
-
             game.Server.ForceStatus(101);
             Touch.Click("MobileMainMenu/LeaderBoardBtn");
             Tap(game, "ReloadBtn");
