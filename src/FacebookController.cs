@@ -134,6 +134,11 @@ public class FacebookController : MonoBehaviour {
     private void FBAPICallback(IGraphResult result)
     {
         DebugLogs.DebuggerLineAdd("api: " + result.RawResult + " error: " + result.Error, true, true, false);
+        if (!string.IsNullOrEmpty(result.Error))
+        {
+            PlatformsController.Instance.FacebookLoginCanceled();
+            return;
+        }
         JsonData infoFB = JsonMapper.ToObject(result.RawResult);
 
         SocialLoginModel.Id = result.ResultDictionary.ContainsKey("id") ? result.ResultDictionary["id"].ToString() : string.Empty;
@@ -230,7 +235,11 @@ public class FacebookController : MonoBehaviour {
                 _newFriendsLevels[id] = newFriend;
             }
 
-            FB.API(string.Format("/{0}?fields=id,name", id), HttpMethod.GET, FriendsCallback);
+            FB.API(string.Format("/{0}?fields=id,name", id), HttpMethod.GET, result =>
+            {
+                if (string.IsNullOrEmpty(result.Error)) FriendsCallback(result);
+                else _newFriendsLevels.Remove(id);
+            });
         }
     }
 
@@ -284,7 +293,11 @@ public class FacebookController : MonoBehaviour {
         if (!SenderGiftsData.ContainsKey(id))
         {
             SenderGiftsData.Add(id, null);
-            FB.API(string.Format("/{0}?fields=id,name", id), HttpMethod.GET, SenderGiftCallback);
+            FB.API(string.Format("/{0}?fields=id,name", id), HttpMethod.GET, result =>
+            {
+                if (string.IsNullOrEmpty(result.Error)) SenderGiftCallback(result);
+                else SenderGiftsData.Remove(id);
+            });
         }
     }
 
@@ -417,6 +430,11 @@ public class FacebookController : MonoBehaviour {
     private void ShareCallback(IShareResult result)
     {
         DebugLogs.DebuggerLineAdd("Share callback: " + result, true, true, false);
+        if (result.Cancelled || !string.IsNullOrEmpty(result.Error))
+        {
+            PlatformsHelper.IsPlatformDialogActive = false;
+            return;
+        }
         if (_shareType == FBShareType.LowMoneyLevel)
         {
             AddsData.Instance.GiftTime = 86400;

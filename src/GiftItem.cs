@@ -39,6 +39,8 @@ public class GiftItem : MonoBehaviour
 	{
 		CollectGiftClick -= CollectGiftInProgress;
 		NetworkConnection.CollectGiftData -= CheckCollectedGift;
+		if (FacebookController.SenderGiftsData != null && FacebookController.SenderGiftsData.ContainsKey(_senderId))
+			FacebookController.SenderGiftsData[_senderId] -= SetData;
 	}
 
 	public void			Init(FacebookGiftType giftType, String giftId, String senderId)

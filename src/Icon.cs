@@ -48,6 +48,7 @@ public class Icon : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 
     protected virtual void OnEnable()
     {
+        _iconImage = GetComponent<Image>();
         CheckIconLock();
         StartCoroutine(ChangeIconType());
     }
@@ -110,11 +111,12 @@ public class Icon : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
         IconType.gameObject.SetActive(true);
         while (true)
         {
-            var type = _typesQueue.Dequeue();
+            var type = _typesQueue.Peek();
             IconType.sprite = GetTypeSprite(type);
 
             yield return new WaitForSeconds(10.0f);
 
+            _typesQueue.Dequeue();
             if(_typesQueue.Count == 0) yield break;
             _typesQueue.Enqueue(type);
         }

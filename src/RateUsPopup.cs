@@ -35,6 +35,7 @@ public class RateUsPopup : MonoBehaviour {
 
     private void OnEnable() {
         ClearStars();
+        RateUsBtn.interactable = false;
     }
 
     private void ClearStars() {
