@@ -139,6 +139,7 @@ public class CreepyHalloweenEngine : SlotsEngine
             .DOLocalJump(Vector3.zero, tile._rectTransform.rect.height * Random.Range(.5f, 1f), 1, 1.5f)
             .WaitForCompletion();
         _symbols.Remove(tile);
+        var last = _symbols.Count == 0;
         Destroy(tile.gameObject);
         CandyAnim.enabled = true;
         CandyAnim.Play("CandyAnim", 0, 0f);
@@ -146,7 +147,7 @@ public class CreepyHalloweenEngine : SlotsEngine
         SetToolbar(0.25f);
         yield return new WaitForSeconds(0.25f);
         CandyAnim.enabled = false;
-        if (_symbols.Count == 0)
+        if (last)
         {
             callback();
         }

@@ -86,6 +86,11 @@ public class SlotInstantiate : MonoBehaviour {
                 yield return null;
             }
 
+            if (!string.IsNullOrEmpty(www.error)) {
+                PopupsController.Instance.ShowLostConnection();
+                yield break;
+            }
+
             _slotManifest = www.assetBundle.LoadAsset<AssetBundleManifest>("AssetBundleManifest");
 
             yield return null;

@@ -702,7 +702,7 @@ public class SlotsEngine : ReplaceableComponent<SlotsEngine>
         float curSpeed = RotateSpeed * 2;
         float delta = RotateSpeed / 500;
 
-        while (SpinAccelerationSound.isPlaying &&
+        while (SpinAccelerationSound && SpinAccelerationSound.isPlaying &&
           SpinAccelerationSound.time + 1f < SpinAccelerationSound.clip.length)
         {
             slot.velocity = new Vector2(0, -curSpeed);

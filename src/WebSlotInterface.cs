@@ -113,7 +113,8 @@ public class WebSlotInterface : SlotInterface
     public override void ShowAutoSpinPanel(bool show)
     {
         AutoSpinPanel.SetActive(show);
-        ShowAutoSpinsBtn.gameObject.SetActive(!show);
+        if (ShowAutoSpinsBtn)
+            ShowAutoSpinsBtn.gameObject.SetActive(!show);
     }
 
     public override void AutoSpinDoRotate()

@@ -311,6 +311,22 @@ public class SlotFeatureTests
         }
     }
 
+    // Two candies fly to the bar at once: their spin ends once, so auto spin spins once more.
+    [Fact]
+    public void TwoCandiesEndTheirSpinOnce()
+    {
+        using (Game game = Open(GameName.CreepyHalloween))
+        {
+            game.Server.SetNextStops(SlotTests.Stops(GameName.CreepyHalloween, r => r.PerkCounts[0] >= 2 && r.LineWin == 0 && r.BonusSymbols < 3 && r.Scatters < 3));
+            Touch.Click("AutoSpinTgl");
+            game.Until(() => game.Received("users.sign_in_game") >= 2);
+            Touch.Click("AutoSpinTgl");
+            game.Until(() => Interactable("SpinBtn"));
+            game.Wait(3);
+            Assert.Equal(2, game.Received("users.sign_in_game"));
+        }
+    }
+
     [Fact]
     public void WildsBulletsAndPayTablePages()
     {

@@ -123,6 +123,11 @@ public class SlotTests
             Assert.Null(Touch.Find("Pirates(Clone)"));
             Assert.Null(Touch.Find("MobileSlotInterface(Clone)"));
             Assert.Null(SlotsEngine.Instance);
+
+            // The slots' manifest fails to download: the lost-connection popup.
+            game.Server.FailDownload = "/Games/Games";
+            ExecuteEvents.Execute(Game.IconOf<MobileIcon>(GameName.Pirates).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            game.Until(() => Touch.Find("LostConnection(Clone)") != null);
         }
     }
 
@@ -257,6 +262,21 @@ public class SlotTests
             }
         }
         Assert.DoesNotContain("Exception", log.ToString());
+    }
+
+    // Farm's last reel waits for the others and, on a win, accelerates; no acceleration sound is set.
+    [Fact]
+    public void AcceleratedLastReelStopsWithoutItsSound()
+    {
+        using (Game game = new Game())
+        {
+            OpenSlot(game, GameName.Farm);
+            SlotsEngine.Instance.MovementType = MoveType.DefaultWithAcceleration;
+            int[] stops = Stops(GameName.Farm, r => r.LineWin > 0 && r.LineWin < 1000 && r.Scatters < 3 && r.JackpotReels < 5);
+            Spin(game, stops);
+            int[,] shown = ShownSymbols(), cells = SlotConfig.All[(int)GameName.Farm].Window(stops, false);
+            for (int r = 0; r < 3; r++) Assert.Equal(cells[r, 4], shown[r, 4]);
+        }
     }
 
     [Fact]

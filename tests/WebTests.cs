@@ -197,4 +197,19 @@ public class WebTests
             Assert.False(game.Server.WithState(s => s.Preorders[0].Paid));
         }
     }
+
+    // A slot without the count panel's button (a scene may leave it out) spins all the same.
+    [Fact]
+    public void SlotWithoutTheAutoSpinsButtonSpins()
+    {
+        using (Game game = Lobby())
+        {
+            ExecuteEvents.Execute(Game.IconOf<WebIcon>(GameName.Pirates).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            game.Until(() => SlotsEngine.Instance != null && Game.Count("Tile_05") == 5 && Touch.Find("SpinBtn") != null);
+            game.Wait(1);
+            ((WebSlotInterface)SlotInterface.Instance).ShowAutoSpinsBtn = null;
+            Touch.Click("SpinBtn");
+            game.Until(() => game.Received("users.sign_in_game") == 1 && Touch.Find("SpinBtn").GetComponent<Button>().interactable);
+        }
+    }
 }

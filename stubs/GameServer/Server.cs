@@ -150,6 +150,9 @@ namespace GameServer
             lock (_sync) _forcedStatus.Enqueue(new KeyValuePair<string, int>(action, status));
         }
 
+        /// <summary>The next GET whose path ends so is answered 500 (a failed download).</summary>
+        public string FailDownload { get; set; }
+
         /// <summary>The next reply to this action carries a wrong fingerprint (a tampered reply).</summary>
         public string BadFingerPrint { get; set; }
 
@@ -217,6 +220,7 @@ namespace GameServer
                 byte[] bytes;
                 lock (_sync) _downloads.Add(path + ctx.Request.QueryString.Value);
                 int status = ServeAsset(path, out type, out bytes);
+                lock (_sync) if (FailDownload != null && path.EndsWith(FailDownload)) { FailDownload = null; status = 500; }
                 await WriteAsync(ctx, status, type, bytes);
                 return;
             }
