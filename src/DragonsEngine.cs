@@ -60,7 +60,7 @@ public class DragonsEngine : SlotsEngine
         {
             current           += delta;
             JackpotPopupText.text = current.ToString("#,##0");
-            yield return 0.1f;
+            yield return new WaitForSeconds(0.1f);
         }
         JackpotPopupText.text = SlotElements.Instance.win.ToString("#,##0").Replace(',', ' ');
         yield return new WaitForSeconds(1f);

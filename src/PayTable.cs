@@ -56,19 +56,19 @@ public class PayTable : MonoBehaviour
 	{
 		Pages[last].SetActive(false);
 		Pages[_index].SetActive(true);
-		if (_index == Pages.Length - 1)
+		if (NextPage && _index == Pages.Length - 1)
 		{
 			NextPage.interactable = false;
 		}
-		else
+		else if (NextPage)
 		{
 			NextPage.interactable = true;
 		}
-		if (_index == 0)
+		if (PrevPage && _index == 0)
 		{
 			PrevPage.interactable = false;
 		}
-		else
+		else if (PrevPage)
 		{
 			PrevPage.interactable = true;
 		}

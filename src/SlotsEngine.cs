@@ -341,6 +341,7 @@ public class SlotsEngine : ReplaceableComponent<SlotsEngine>
         ClearData();
         if (_spinVolumeRoutine != null)
             StopCoroutine(_spinVolumeRoutine);
+        _spinVolumeRoutine = null;
         //Play sound
         SpinSound.clip = SpinAudioClips[Random.Range(0, SpinAudioClips.Length)];
         SpinSound.volume = _spinAudioVolume;
@@ -533,11 +534,11 @@ public class SlotsEngine : ReplaceableComponent<SlotsEngine>
         {
             if (index < 0)
             {
-                return GetLineElement(line, SlotData.Instance.DrumsFreeSpins[line].Length + index, true);
+                return GetLineElement(line, SlotData.Instance.DrumsFreeSpins[line].Length + index, rewriteIndex);
             }
             if (index >= SlotData.Instance.DrumsFreeSpins[line].Length)
             {
-                return GetLineElement(line, index - SlotData.Instance.DrumsFreeSpins[line].Length, true);
+                return GetLineElement(line, index - SlotData.Instance.DrumsFreeSpins[line].Length, rewriteIndex);
             }
             if (rewriteIndex)
             {
@@ -547,11 +548,11 @@ public class SlotsEngine : ReplaceableComponent<SlotsEngine>
         }
         if (index < 0)
         {
-            return GetLineElement(line, SlotData.Instance.DrumsDefault[line].Length + index, true);
+            return GetLineElement(line, SlotData.Instance.DrumsDefault[line].Length + index, rewriteIndex);
         }
         if (index >= SlotData.Instance.DrumsDefault[line].Length)
         {
-            return GetLineElement(line, index - SlotData.Instance.DrumsDefault[line].Length, true);
+            return GetLineElement(line, index - SlotData.Instance.DrumsDefault[line].Length, rewriteIndex);
         }
         if (rewriteIndex)
         {

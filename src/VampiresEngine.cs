@@ -68,8 +68,8 @@ public class VampiresEngine : SlotsEngine
         while (current < coins)
         {
             current += delta;
-            JackpotPopupText.text = current.ToString("#,##0");
-            yield return 0.1f;
+            JackpotPopupText.text = current.ToString("#,##0").Replace(',', ' ');
+            yield return new WaitForSeconds(0.1f);
         }
 
         JackpotPopupText.text = SlotElements.Instance.win.ToString("#,##0").Replace(',',' ');

@@ -187,7 +187,7 @@ public class WebSlotInterface : SlotInterface
         }
         WinTextAdditional.text = UtilsHelper.NumberWithSpaces(coins);
         yield return new WaitForSeconds(1f);
-        WinTextAdditional.transform.DOMove(WinText.transform.position, 1f).WaitForCompletion();
+        yield return WinTextAdditional.transform.DOMove(WinText.transform.position, 1f).WaitForCompletion();
         yield return new WaitForSeconds(0.6f);
         yield return WinTextAdditional.transform.DOScale(Vector3.one * 0.4f, 0.35f).WaitForCompletion();
         WinText.text = WinTextAdditional.text;

@@ -433,7 +433,7 @@ public class WoFController : MonoBehaviour
             yield return null;
         }
 
-        JackpotCoins.text = WoFModel.Instance.TotalWin.ToString("#,##0");
+        JackpotCoins.text = string.Format("{0}$", WoFModel.Instance.TotalWin.ToString("#,##0"));
         JackpotCoins.GetComponent<Animation>().PlayQueued("HideWinLable");
     }
 

@@ -223,7 +223,8 @@ public class SlotTests
                 game.Server.SetNextStops(Stops(name, r => r.JackpotReels == 5 && r.Scatters < 3 && r.BonusSymbols < 3));
                 Touch.Click("SpinBtn");
                 game.Until(() => Touch.Find("JackpotPopup") != null);
-                game.Wait(5);
+                // The count-up: 100 steps of 0.1 s.
+                game.Wait(15);
                 Assert.True(int.Parse(Game.Text("JackpotPopupText").Replace(" ", "")) >= jackpot, name.ToString());
                 Touch.Click("JackpotPopupBtn");
                 game.Until(() => Touch.Find("JackpotPopup") == null);

@@ -111,7 +111,7 @@ public class WheelTests
 
             Spin(game, 5, Wheel + "Jackpot");
             game.Until(() => Game.Text(Wheel + "Jackpot") == "60,005$");
-            game.Until(() => Touch.Find(Wheel + "JackpotPopup") != null && Game.Text(Wheel + "JackpotPopup/JackpotCoins") == "65,225");
+            game.Until(() => Touch.Find(Wheel + "JackpotPopup") != null && Game.Text(Wheel + "JackpotPopup/JackpotCoins") == "65,225$");
             Touch.Click(Wheel + "JackpotPopup/JackpotCollect");
             game.Until(() => Touch.Find("WoFBuyBtn") != null);
             game.Until(() => Game.Text("MobileHeaderCanvas(Clone)/Balance") == "115 225");
