@@ -123,6 +123,11 @@ public class SlotTests
             Assert.Null(Touch.Find("Pirates(Clone)"));
             Assert.Null(Touch.Find("MobileSlotInterface(Clone)"));
             Assert.Null(SlotsEngine.Instance);
+
+            // The slots' manifest fails to download: the lost-connection popup.
+            game.Server.FailNext = "/Games/Games";
+            ExecuteEvents.Execute(Game.IconOf<MobileIcon>(GameName.Pirates).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            game.Until(() => Touch.Find("LostConnection(Clone)") != null);
         }
     }
 
@@ -218,7 +223,8 @@ public class SlotTests
                 game.Server.SetNextStops(Stops(name, r => r.JackpotReels == 5 && r.Scatters < 3 && r.BonusSymbols < 3));
                 Touch.Click("SpinBtn");
                 game.Until(() => Touch.Find("JackpotPopup") != null);
-                game.Wait(5);
+                // The count-up: 100 steps of 0.1 s.
+                game.Wait(15);
                 Assert.True(int.Parse(Game.Text("JackpotPopupText").Replace(" ", "")) >= jackpot, name.ToString());
                 Touch.Click("JackpotPopupBtn");
                 game.Until(() => Touch.Find("JackpotPopup") == null);
@@ -257,6 +263,21 @@ public class SlotTests
             }
         }
         Assert.DoesNotContain("Exception", log.ToString());
+    }
+
+    // Farm's last reel waits for the others and, on a win, accelerates; no acceleration sound is set.
+    [Fact]
+    public void AcceleratedLastReelStopsWithoutItsSound()
+    {
+        using (Game game = new Game())
+        {
+            OpenSlot(game, GameName.Farm);
+            SlotsEngine.Instance.MovementType = MoveType.DefaultWithAcceleration;
+            int[] stops = Stops(GameName.Farm, r => r.LineWin > 0 && r.LineWin < 1000 && r.Scatters < 3 && r.JackpotReels < 5);
+            Spin(game, stops);
+            int[,] shown = ShownSymbols(), cells = SlotConfig.All[(int)GameName.Farm].Window(stops, false);
+            for (int r = 0; r < 3; r++) Assert.Equal(cells[r, 4], shown[r, 4]);
+        }
     }
 
     [Fact]
