@@ -92,11 +92,8 @@ public class SlotFeatureTests
     [Fact]
     public void WebAutoSpinCountPanel()
     {
-        using (Game game = new Game(Scenes.WebStart))
+        using (Game game = WebTests.Lobby())
         {
-            game.Until(() => Touch.Find("RegistrationBonus(Clone)/Coins") != null && Game.Text("RegistrationBonus(Clone)/Coins") != "");
-            Touch.Click("RegistrationBonus(Clone)/CollectBtn");
-            game.Until(() => Game.Text("LobbyHeader/Balance") == "75 000");
             ExecuteEvents.Execute(Game.IconOf<WebIcon>(GameName.Pirates).gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             game.Until(() => SlotsEngine.Instance != null && Game.Count("Tile_05") == 5 && Touch.Find("ShowAutoSpinsBtn") != null);
             game.Wait(1);

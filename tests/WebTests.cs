@@ -9,7 +9,7 @@ using Xunit;
 public class WebTests
 {
     // The web program from its start to the lobby, the registration bonus collected.
-    private static Game Lobby()
+    internal static Game Lobby()
     {
         Game game = new Game(Scenes.WebStart);
         game.Until(() => Touch.Find("RegistrationBonus(Clone)/Coins") != null && Game.Text("RegistrationBonus(Clone)/Coins") != "");
