@@ -9,7 +9,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using AlveMex.Models;
-using PlayerPrefs = OBTAVEL_Prefs.PlayerPrefs;
+using PlayerPrefs = UnityEngine.PlayerPrefs;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@
  * An empty MonoBehaviour that adds no fields and no behaviour.
  */
 using UnityEngine;
-using D1.WebDisplay.CanvasUI;
 
 public class WebPageScroll : MonoBehaviour{
     
