@@ -90,7 +90,7 @@ public abstract class MainMenuController : MonoBehaviour
         DailyBonusBtn.onClick.AddListener(() => { StartCoroutine(GetDailyBonus()); });
         WoFPlayBtn.onClick.AddListener(() =>
         {
-            SlotData.Instance.GameId = 201;
+            SlotData.Instance.GameId = (int)GameName.WheelOfFortune;
             SlotInstantiate.Instance.LoadAsset(GameName.WheelOfFortune);
         });
         WoFBuyBtn.onClick.AddListener(() =>

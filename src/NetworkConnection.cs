@@ -592,7 +592,7 @@ public class NetworkConnection : MonoBehaviour
             MenuModel.Instance.Balance = int.Parse(json["balance"].ToString());
             HeaderController.SetHeaderData(MenuModel.Instance.Balance);
             
-            if (typeId == 5)
+            if (typeId == (int)FBShareType.LowMoneyLevel)
                 GetAdds();
         }));
     }

@@ -103,8 +103,6 @@ public class SlotInstantiate : MonoBehaviour {
 
         isCached = Caching.IsVersionCached(string.Format(_assetsUrl, assetName), _slotManifest.GetAssetBundleHash(assetName));
 
-        string slotName = string.Format("{0}_{1}", assetName, _slotManifest.GetAssetBundleHash(assetName)).ToLower();
-
         GameObject asset;
         using (WWW loadAsset = WWW.LoadFromCacheOrDownload(string.Format(_assetsUrl, assetName), _slotManifest.GetAssetBundleHash(assetName))) {
             while (!loadAsset.isDone) {
@@ -138,7 +136,7 @@ public class SlotInstantiate : MonoBehaviour {
         Instantiate(asset);
         asset = null;
 
-        if (SlotData.Instance.GameId != 201) {
+        if (SlotData.Instance.GameId != (int)GameName.WheelOfFortune) {
             Instantiate(ResourcesHolder.GetPrefab("MobileSlotInterface"));
         }
 

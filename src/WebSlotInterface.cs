@@ -20,7 +20,7 @@ public class WebSlotInterface : SlotInterface
     const int MaxAutoSpinsCount = 990;
     const int AutoSpinStep = 10;
     const int MinAutoSpinsCount = 10;
-    int _currentAutoSpinsCount = 100;
+    int _currentAutoSpinsCount = DefaultAutoSpinsCount;
     //additional
     [Header("ADDITIONAL WIN TEXT")]
     public GameObject WinAddPanel;

@@ -196,9 +196,9 @@ public class WoFController : MonoBehaviour
 
     private void CheckJackpotWinner(int jackpot, string name, int gameId, string userId)
     {
-        // Only a winner event for game id 201 that carries this player's session id marks the spin
+        // Only a winner event for the wheel that carries this player's session id marks the spin
         // as a jackpot win.
-        if (gameId == 201 && userId == MenuModel.Instance.SessionId)
+        if (gameId == (int)GameName.WheelOfFortune && userId == MenuModel.Instance.SessionId)
         {
             _jackpotWinner = true;
         }

@@ -11,7 +11,7 @@ public class WoFPopup : MonoBehaviour
     {
         PlayBtn.onClick.AddListener(() =>
         {
-            SlotData.Instance.GameId = 201;
+            SlotData.Instance.GameId = (int)GameName.WheelOfFortune;
             SlotInstantiate.Instance.LoadAsset(GameName.WheelOfFortune);
             PopupsController.Instance.HideActivePopup(true);
         });
