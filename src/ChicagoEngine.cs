@@ -115,8 +115,8 @@ public class ChicagoEngine : SlotsEngine
             }
         }
 
-        var animParent = _symbols.Count > 0;
-        if (animParent)
+        var hasSymbols = _symbols.Count > 0;
+        if (hasSymbols)
         {
             PerksSound.Stop();
             PerksSound.Play();
@@ -128,7 +128,7 @@ public class ChicagoEngine : SlotsEngine
         }
 
         yield return new WaitWhile(() => _symbols.Count > 0);
-        if (animParent)
+        if (hasSymbols)
         {
             yield return StartCoroutine(PlayToolbarAnim(parent));
         }

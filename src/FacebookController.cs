@@ -185,36 +185,36 @@ public class FacebookController : MonoBehaviour {
 
     public void UpdateFriends(Dictionary<string, int> friends, Dictionary<string, int> timeToGifts)
     {
-        foreach (var f in new List<string>(SocialLoginModel.Friends.Keys))
+        foreach (var friendId in new List<string>(SocialLoginModel.Friends.Keys))
         {
-            if (!friends.ContainsKey(f))
+            if (!friends.ContainsKey(friendId))
             {
-                DeleteFriend(f);
+                DeleteFriend(friendId);
             }
         }
 
         if (friends.Count > 0)
         {
-            foreach (var newFriend in friends.Keys)
+            foreach (var friendId in friends.Keys)
             {
-                if (SocialLoginModel.Friends.ContainsKey(newFriend))
+                if (SocialLoginModel.Friends.ContainsKey(friendId))
                 {
-                    SocialLoginModel.Friends[newFriend].Level = friends[newFriend].ToString();
-                    if (timeToGifts.ContainsKey(newFriend) && timeToGifts[newFriend] > 0)
+                    SocialLoginModel.Friends[friendId].Level = friends[friendId].ToString();
+                    if (timeToGifts.ContainsKey(friendId) && timeToGifts[friendId] > 0)
                     {
-                        SocialLoginModel.Friends[newFriend].TimeToSendGift = timeToGifts[newFriend];
+                        SocialLoginModel.Friends[friendId].TimeToSendGift = timeToGifts[friendId];
                     }
                     else
                     {
-                        SocialLoginModel.Friends[newFriend].TimeToSendGift = 0;
+                        SocialLoginModel.Friends[friendId].TimeToSendGift = 0;
                     }
                 }
                 else
                 {
                     SocialLoginModel.FacebookFriend friend = new SocialLoginModel.FacebookFriend();
-                    friend.Level = friends[newFriend].ToString();
-                    friend.TimeToSendGift = timeToGifts.ContainsKey(newFriend) ? timeToGifts[newFriend] : 0;
-                    AddFriend(newFriend, friend);
+                    friend.Level = friends[friendId].ToString();
+                    friend.TimeToSendGift = timeToGifts.ContainsKey(friendId) ? timeToGifts[friendId] : 0;
+                    AddFriend(friendId, friend);
                 }
             }
 
@@ -334,12 +334,12 @@ public class FacebookController : MonoBehaviour {
         DebugLogs.DebuggerLineAdd("Invite callback: " + result.RawResult + " error: " + result.Error, true, true, false);
     }
 
-    public void Share(FBShareType item, string link, string pictureUrl)
+    public void Share(FBShareType shareType, string link, string pictureUrl)
     {
         if (FB.IsLoggedIn)
         {
-            _shareType = item;
-            switch (item)
+            _shareType = shareType;
+            switch (shareType)
             {
                 case FBShareType.BigWin:
                     FB.ShareLink(new Uri(link), "First 5 clickers get 1.000 coins!", "Сome in and check the best new slots application with many amazing games and different drums. Click here and see for your own.", new Uri(pictureUrl), ShareCallback);
@@ -401,11 +401,11 @@ public class FacebookController : MonoBehaviour {
         }
     }
 
-    public void Share(FBShareType item, FacebookShareData shareData)
+    public void Share(FBShareType shareType, FacebookShareData shareData)
     {
         if (FB.IsLoggedIn)
         {
-            _shareType = item;
+            _shareType = shareType;
             switch (shareData.ShareMethod)
             {
                 case FacebookShareData.eShareMethod.ShareLink:

@@ -325,8 +325,8 @@ public class GiftsHolder : MonoBehaviour
                 game.AddComponent<RectTransform>();
                 game.AddComponent<Image>().sprite = ResourcesHolder.GetCurrentIcon(name, false);
                 game.GetComponent<Image>().preserveAspect = true;
-                var collider = game.AddComponent<UIButton>().onClick;
-                collider.AddListener(() =>
+                var onClick = game.AddComponent<UIButton>().onClick;
+                onClick.AddListener(() =>
                 {
                     // The window hides first. The chosen game is then stored as an int, its
                     // graphics are set and loading starts, and finally the gift whose id is in

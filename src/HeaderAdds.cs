@@ -140,10 +140,10 @@ public class HeaderAdds : MonoBehaviour
     private void SetOfferTimer()
     {
         if(!_timers.ContainsKey(_popupName)) return;
-        var s = TimeSpan.FromSeconds(_timers[_popupName]);
-        if(s.Days > 0)
-        OfferTimer.text = string.Format("{1} {2}\n{0:HH:mm:ss}", new DateTime(s.Ticks), s.Days, s.Days > 1 ? "Days" : "Day");
-        else OfferTimer.text = string.Format(@"{0:HH:mm:ss}", new DateTime(s.Ticks));
+        var timeLeft = TimeSpan.FromSeconds(_timers[_popupName]);
+        if(timeLeft.Days > 0)
+        OfferTimer.text = string.Format("{1} {2}\n{0:HH:mm:ss}", new DateTime(timeLeft.Ticks), timeLeft.Days, timeLeft.Days > 1 ? "Days" : "Day");
+        else OfferTimer.text = string.Format(@"{0:HH:mm:ss}", new DateTime(timeLeft.Ticks));
     }
 
     private IEnumerator GetOfferTexture()

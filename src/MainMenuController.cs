@@ -33,7 +33,7 @@ public abstract class MainMenuController : MonoBehaviour
     protected int _pagesCount;
     protected Toggle[] _pages;
     private Coroutine _wheelTimer;
-    private Coroutine _dailyBonusTime;
+    private Coroutine _dailyBonusTimer;
     public static bool Loaded;
 
     public static MainMenuController Instance => _instance;
@@ -63,7 +63,7 @@ public abstract class MainMenuController : MonoBehaviour
     protected virtual void OnDisable()
     {
         _wheelTimer = null;
-        _dailyBonusTime = null;
+        _dailyBonusTimer = null;
 
         NetworkConnection.UpdateData -= CheckWoFCount;
         NetworkConnection.UpdateData -= ChekTimeToDailyBonus;
@@ -173,8 +173,8 @@ public abstract class MainMenuController : MonoBehaviour
         SetDailyBonusStep();
         if (MenuModel.Instance.DailyBonusTime > 0)
         {
-            if (_dailyBonusTime == null)
-                _dailyBonusTime = StartCoroutine(DailyBonusTimerCaroutine());
+            if (_dailyBonusTimer == null)
+                _dailyBonusTimer = StartCoroutine(DailyBonusTimerCaroutine());
         }
         else
         {
@@ -196,7 +196,7 @@ public abstract class MainMenuController : MonoBehaviour
             yield return new WaitForSeconds(1.0f);
         }
 
-        _dailyBonusTime = null;
+        _dailyBonusTimer = null;
         NetworkConnection.Instance.GetUpdatedData();
     }
 

@@ -195,16 +195,16 @@ public class MobileMainMenu : MainMenuController
     {
         foreach (string id in SocialLoginModel.Friends.Keys)
         {
-		    var itemGb = Instantiate(FriendPrefab.gameObject).transform;
-		    itemGb.SetParent(FriendsScroll.content, false);
-		    itemGb.GetComponent<FriendItem>().SetInfo(id);
+		    var friend = Instantiate(FriendPrefab.gameObject).transform;
+		    friend.SetParent(FriendsScroll.content, false);
+		    friend.GetComponent<FriendItem>().SetInfo(id);
         }
 
         for (int i = 0; i < MinFriendsItemsCount - SocialLoginModel.Friends.Count; i++)
         {
-            var itemGb = Instantiate(FriendPrefab.gameObject).transform;
-            itemGb.SetParent(FriendsScroll.content, false);
-            itemGb.GetComponent<FriendItem>().SetInfo("None");
+            var friend = Instantiate(FriendPrefab.gameObject).transform;
+            friend.SetParent(FriendsScroll.content, false);
+            friend.GetComponent<FriendItem>().SetInfo("None");
         }
     }
 

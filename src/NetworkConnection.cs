@@ -488,12 +488,12 @@ public class NetworkConnection : MonoBehaviour
 
             foreach (int item in System.Enum.GetValues(typeof(FacebookGiftType)))
             {
-                SocialLoginModel.FacebookGift[] temp = JsonMapper.ToObject<SocialLoginModel.FacebookGift[]>(json[item.ToString()].ToJson());
+                SocialLoginModel.FacebookGift[] gifts = JsonMapper.ToObject<SocialLoginModel.FacebookGift[]>(json[item.ToString()].ToJson());
 
-                for (int i = 0; i < temp.Length; i++)
+                for (int i = 0; i < gifts.Length; i++)
                 {
-                    temp[i].GiftType = (FacebookGiftType)item;
-                    SocialLoginModel.Gifts.Add(temp[i].GiftId, temp[i]);
+                    gifts[i].GiftType = (FacebookGiftType)item;
+                    SocialLoginModel.Gifts.Add(gifts[i].GiftId, gifts[i]);
                 }
             }
 
@@ -514,12 +514,12 @@ public class NetworkConnection : MonoBehaviour
 
             foreach (int item in System.Enum.GetValues(typeof(FacebookGiftType)))
             {
-                SocialLoginModel.FacebookGift[] temp = JsonMapper.ToObject<SocialLoginModel.FacebookGift[]>(json[item.ToString()].ToJson());
+                SocialLoginModel.FacebookGift[] gifts = JsonMapper.ToObject<SocialLoginModel.FacebookGift[]>(json[item.ToString()].ToJson());
 
-                for (int i = 0; i < temp.Length; i++)
+                for (int i = 0; i < gifts.Length; i++)
                 {
-                    temp[i].GiftType = (FacebookGiftType)item;
-                    SocialLoginModel.Gifts.Add(temp[i].GiftId, temp[i]);
+                    gifts[i].GiftType = (FacebookGiftType)item;
+                    SocialLoginModel.Gifts.Add(gifts[i].GiftId, gifts[i]);
                 }
             }
 
@@ -699,9 +699,9 @@ public class NetworkConnection : MonoBehaviour
         var fingerPrint = data["finger_print"].ToString();
         var jsonCrypt = RequestCryptography.DecryptionQuery(data["data"].ToString(), decryptKey);
         data = JsonMapper.ToObject(jsonCrypt);
-        var serverFingerPrint = RequestCryptography.CheckFingerPrint(jsonCrypt, fingerPrint);
+        var isFingerPrintValid = RequestCryptography.CheckFingerPrint(jsonCrypt, fingerPrint);
 
-        if (!serverFingerPrint)
+        if (!isFingerPrintValid)
         {
             ShowErrorRequest(RequestStatus.LostConnection);
             return false;

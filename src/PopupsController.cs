@@ -89,12 +89,12 @@ public class PopupsController : MonoBehaviour {
         }
     }
 
-    public void ShowLocalPopup(PopupName name, GameObject obj, bool isInstantiate = false, Action callback = null) {
+    public void ShowLocalPopup(PopupName name, GameObject popup, bool isInstantiate = false, Action callback = null) {
         if (!_popups.ContainsKey(name)) {
             if (!isInstantiate) {
-                _popups.Add(name, obj);
+                _popups.Add(name, popup);
             } else {
-                _popups.Add(name, Instantiate(obj, PopupsHolder.transform, false));
+                _popups.Add(name, Instantiate(popup, PopupsHolder.transform, false));
                 _popups[name].SetActive(false);
             }
         }
@@ -168,12 +168,12 @@ public class PopupsController : MonoBehaviour {
         PopupsHolder.SetActive(false);
     }
 
-    private bool CheckPopupStatus(GameObject obj) {
-        if (obj == null) {
+    private bool CheckPopupStatus(GameObject popup) {
+        if (popup == null) {
             return false;
         }
 
-        return obj.activeSelf;
+        return popup.activeSelf;
     }
 
     public void DownloadPopup(PopupName name) {
@@ -189,10 +189,10 @@ public class PopupsController : MonoBehaviour {
 
         _downloadingPopup.Add(name, string.Empty);
 
-        string[] arr = MenuModel.Instance.PopupsAddress[name].Split(new string[] { "/Popups/" }, StringSplitOptions.RemoveEmptyEntries);
-        string popupName = arr.Last().ToLower();
-        arr[arr.Length-1] = popupName;
-        string url = string.Join("/Popups/", arr);
+        string[] addressParts = MenuModel.Instance.PopupsAddress[name].Split(new string[] { "/Popups/" }, StringSplitOptions.RemoveEmptyEntries);
+        string popupName = addressParts.Last().ToLower();
+        addressParts[addressParts.Length-1] = popupName;
+        string url = string.Join("/Popups/", addressParts);
 
         if(_bundleManifest == null) {
             if(!_loadingManifest) {

@@ -104,9 +104,9 @@ public static class ResourcesHolder
 
     public static GameObject GetPrefabWithObject(string name, Transform parent)
     {
-        GameObject buffer = GameObject.Instantiate(GetPrefab(name));
-        buffer.transform.SetParent(parent, false);
-        return buffer;
+        GameObject instance = GameObject.Instantiate(GetPrefab(name));
+        instance.transform.SetParent(parent, false);
+        return instance;
     }
     public static Sprite GetSprite(string name)
     {

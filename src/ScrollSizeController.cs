@@ -30,10 +30,10 @@ public class ScrollSizeController : MonoBehaviour
             rowCount = FloatRowCount;
             colomnsCount = FloatColomnsCount;
         }
-        UnityEngine.UI.GridLayoutGroup glayoutSroup = GetComponentInChildren<UnityEngine.UI.GridLayoutGroup>();
+        UnityEngine.UI.GridLayoutGroup gridLayoutGroup = GetComponentInChildren<UnityEngine.UI.GridLayoutGroup>();
         RectTransform rt = GetComponent<RectTransform>();
-        glayoutSroup.cellSize = new Vector2((rt.rect.width - glayoutSroup.spacing.x * (colomnsCount - 1)) / colomnsCount,
-          (rt.rect.height - glayoutSroup.spacing.y * (rowCount - 1)) / rowCount);
+        gridLayoutGroup.cellSize = new Vector2((rt.rect.width - gridLayoutGroup.spacing.x * (colomnsCount - 1)) / colomnsCount,
+          (rt.rect.height - gridLayoutGroup.spacing.y * (rowCount - 1)) / rowCount);
     }
 
     public int GetIntSize()

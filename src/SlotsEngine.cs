@@ -604,14 +604,14 @@ public class SlotsEngine : ReplaceableComponent<SlotsEngine>
     {
         if (!source.isPlaying)
             yield break;
-        var temp = source.volume;
+        var startVolume = source.volume;
         while (source.volume > 0)
         {
             source.volume -= 0.1f;
             yield return null;
         }
         source.Stop();
-        source.volume = temp;
+        source.volume = startVolume;
         _spinVolumeRoutine = null;
     }
     #region Moves

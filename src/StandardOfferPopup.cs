@@ -27,7 +27,7 @@ public class StandardOfferPopup : MonoBehaviour
     public Button DailyBonusBtn;
     public Text DailyBonusTimer;
     public Text DailyBonusSum;
-    Coroutine _dailyBonusTime;
+    Coroutine _dailyBonusTimer;
     void Awake()
     {
         _instance = this;
@@ -43,7 +43,7 @@ public class StandardOfferPopup : MonoBehaviour
     {
         NetworkConnection.UpdateData -= ChekTimeToDailyBonus;
         NetworkConnection.DailyBonusData -= ChekTimeToDailyBonus;
-        _dailyBonusTime = null;
+        _dailyBonusTimer = null;
     }
     // Use this for initialization
     void Start()
@@ -109,8 +109,8 @@ public class StandardOfferPopup : MonoBehaviour
     {
         if (MenuModel.Instance.DailyBonusTime > 0)
         {
-            if (_dailyBonusTime == null)
-                _dailyBonusTime = StartCoroutine(DailyBonusTimerCaroutine());
+            if (_dailyBonusTimer == null)
+                _dailyBonusTimer = StartCoroutine(DailyBonusTimerCaroutine());
         }
         else
         {
@@ -128,7 +128,7 @@ public class StandardOfferPopup : MonoBehaviour
             
             yield return new WaitForSeconds(1);
         }
-        _dailyBonusTime = null;
+        _dailyBonusTimer = null;
         NetworkConnection.Instance.GetUpdatedData();
     }
     private void DailyBonusBtnActive(bool isActive)

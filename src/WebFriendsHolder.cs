@@ -63,16 +63,16 @@ public class WebFriendsHolder : MonoBehaviour
     {
         foreach (string id in SocialLoginModel.Friends.Keys)
         {
-            Transform friend1 = Instantiate(FriendPrefab.gameObject).transform;
-            friend1.SetParent(FriendsScroll.content, false);
-            friend1.GetComponent<FriendItem>().SetInfo(id);
+            Transform friend = Instantiate(FriendPrefab.gameObject).transform;
+            friend.SetParent(FriendsScroll.content, false);
+            friend.GetComponent<FriendItem>().SetInfo(id);
         }
     }
 
     protected void AddFriend(string id)
     {
-        Transform friend1 = Instantiate(FriendPrefab.gameObject).transform;
-        friend1.SetParent(FriendsScroll.content, false);
-        friend1.GetComponent<FriendItem>().SetInfo(id);
+        Transform friend = Instantiate(FriendPrefab.gameObject).transform;
+        friend.SetParent(FriendsScroll.content, false);
+        friend.GetComponent<FriendItem>().SetInfo(id);
     }
 }
