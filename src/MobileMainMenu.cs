@@ -37,7 +37,7 @@ public class MobileMainMenu : MainMenuController
     public Button ShowGiftsBtn;
     public TMP_Text InboxCount;
 
-    private Coroutine _dailyBonusFillAmount;
+    private Coroutine _amountToZeroRoutine;
 
     protected override void PostInit()
     {
@@ -89,7 +89,7 @@ public class MobileMainMenu : MainMenuController
     protected override void OnDisable()
     {
         base.OnDisable();
-        _dailyBonusFillAmount = null;
+        _amountToZeroRoutine = null;
 
         if (MenuModel.Instance.DailyBonusStep == 5)
         {
@@ -120,9 +120,9 @@ public class MobileMainMenu : MainMenuController
     protected override void SetDailyBonusStep()
     {
         DailyBonusFilling.fillAmount = 0.2f * MenuModel.Instance.DailyBonusStep;
-        if (MenuModel.Instance.DailyBonusStep == 5 && _dailyBonusFillAmount == null)
+        if (MenuModel.Instance.DailyBonusStep == 5 && _amountToZeroRoutine == null)
         {
-            _dailyBonusFillAmount = StartCoroutine(AmountToZero(2.0f));
+            _amountToZeroRoutine = StartCoroutine(AmountToZero(2.0f));
         }
     }
 
@@ -146,7 +146,7 @@ public class MobileMainMenu : MainMenuController
             yield return new WaitForSeconds(0.01f);
         }
 
-        _dailyBonusFillAmount = null;
+        _amountToZeroRoutine = null;
         MenuModel.Instance.DailyBonusStep = 0;
     }
 
