@@ -145,7 +145,7 @@ public class ViewWebGameHeader : ViewHeaderBase
 			yield return new WaitForSecondsRealtime(10);
 			// When a single timer is running and still has time, its item stays active rather than
 			// being switched off and on again.
-			if (GetTimersCount() > 1 || !_timers.ContainsKey(Timers[_timerIndex].GetTimerName()) || _timers[Timers[_timerIndex].GetTimerName()] <= 0)
+			if (GetTimersCount() > 1 || !_timers.TryGetValue(Timers[_timerIndex].GetTimerName(), out int timeLeft) || timeLeft <= 0)
 			{
 				Timers[_timerIndex].Deactivate(1);
 			}
